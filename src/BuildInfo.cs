@@ -1,0 +1,4 @@
+public static class BuildInfo
+{
+    public static readonly string BuildReference = "editor";
+}
