@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The host example: what Unity's player and the missing scenes do around the game's scripts.
+/// No arguments starts the game; other modes are named by their first argument.
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        EngineHost.AssetFolder = Path.Combine(AppContext.BaseDirectory, "Assets");
+        EngineHost.EchoLogs = true;
+        switch (args.Length > 0 ? args[0] : "")
+        {
+            default:
+                Host.Loop();
+                return 0;
+        }
+    }
+}
