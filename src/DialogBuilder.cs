@@ -1,3 +1,25 @@
+using UnityEngine;
+
 public class DialogBuilder
 {
+    /// <summary>
+    /// The privacy policy the player agrees to at login.
+    /// </summary>
+    public void NewPolicyDialog()
+    {
+        resourceLoader.LoadAndNewUI("PolicyDialog", ui => ui.GetComponent<UITextContent>().Setup("นโยบายความเป็นส่วนตัว", "เมื่อเข้าสู่ระบบ ถือว่าท่านยอมรับนโยบายความเป็นส่วนตัวและเงื่อนไขการใช้งาน", "ยอมรับ", null, true));
+    }
+
+    public void NewNoticeDialog(string message)
+    {
+        resourceLoader.LoadAndNewUI("NoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("แจ้งเตือน", message, "ตกลง"));
+    }
+
+    /// <summary>
+    /// Asks whether to leave the game; its button quits.
+    /// </summary>
+    public void NewQuitGameDialog()
+    {
+        resourceLoader.LoadAndNewUI("NoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ออกจากเกม", "ต้องการออกจากเกมหรือไม่", "ออก", Application.Quit));
+    }
 }

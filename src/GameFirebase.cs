@@ -1,3 +1,20 @@
+using UnityEngine;
+
 public static class GameFirebase
 {
+    /// <summary>
+    /// Analytics event: the login scene is shown.
+    /// </summary>
+    public static void LoginView()
+    {
+        Debug.Log("Analytics event: login_view");
+    }
+
+    /// <summary>
+    /// Analytics event: a new guest starts the game.
+    /// </summary>
+    public static void LoginGuest()
+    {
+        Debug.Log("Analytics event: login_guest");
+    }
 }

@@ -1,5 +1,5 @@
 using System;
-using Pritaza.AddressableAssets;
+using Dml.AddressableAssets;
 using UnityEngine;
 
 /// <summary>
@@ -26,7 +26,7 @@ public class SceneToolHomeState : ISceneState
   public ResourceLoader ResoruceLoader { get; private set; }
   public DialogBuilder DialogBuilder { get; private set; }
   public EditorController Controller { get; private set; }
-  public Pritaza.AddressableAssets.Addressables InternalBundle { get; private set; }
+  public Dml.AddressableAssets.Addressables InternalBundle { get; private set; }
 
   public bool DynamicAvatarName { get; private set; }
 
@@ -35,7 +35,7 @@ public class SceneToolHomeState : ISceneState
   /// <summary>
   /// Avatar name starts empty and not dynamic until set through the setters.
   /// </summary>
-  public SceneToolHomeState(EditorController editorController, ResourceLoader resourceLoader, DialogBuilder dialogBuilder, Pritaza.AddressableAssets.Addressables internalBundle)
+  public SceneToolHomeState(EditorController editorController, ResourceLoader resourceLoader, DialogBuilder dialogBuilder, Dml.AddressableAssets.Addressables internalBundle)
   {
     this.ResoruceLoader = resourceLoader;
     this.DialogBuilder = dialogBuilder;

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void LoadingTaskDelegate(MonoBehaviour mono, System.Action completeCallback);
