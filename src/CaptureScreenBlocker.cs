@@ -1,4 +1,3 @@
-using GoogleMobileAds.Api;
 using GoogleMobileAds.Common;
 using System;
 using System.Collections;

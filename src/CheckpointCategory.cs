@@ -1,6 +1,4 @@
 using System;
-using Data;
-using TMPro;
 using UnityEngine;
 using Dml.UIKit;
 

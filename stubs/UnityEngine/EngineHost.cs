@@ -61,6 +61,7 @@ namespace UnityEngine
             SceneManager.Reset();
             AsyncOperation.ResetAll();
             Screen.Reset();
+            InputSystem.Pointer.current.position.value = Vector2.zero;
             FrameCount = 0;
             QuitRequested = false;
             buildingAssets = 0;

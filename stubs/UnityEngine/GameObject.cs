@@ -113,7 +113,10 @@ namespace UnityEngine
             EngineHost.roots.Remove(this);
         }
 
-        public static T FindObjectOfType<T>() where T : Object => Object.FindObjectOfType<T>();
-        public static T[] FindObjectsOfType<T>() where T : Object => Object.FindObjectsOfType<T>();
+        /// <summary>Calls the method of that name on every MonoBehaviour of this object (how animation events reach scripts).</summary>
+        public void SendMessage(string methodName)
+        {
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) Lifecycle.Send(mb, methodName);
+        }
     }
 }

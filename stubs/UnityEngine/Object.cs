@@ -111,6 +111,9 @@ namespace UnityEngine
             t.sizeDelta = st.sizeDelta;
             t.anchoredPosition = st.anchoredPosition;
             t.localScale = st.localScale;
+            t.anchorMin = st.anchorMin;
+            t.anchorMax = st.anchorMax;
+            t.pivot = st.pivot;
             foreach (Component comp in source.components)
             {
                 if (comp is Transform) continue;
@@ -131,6 +134,7 @@ namespace UnityEngine
         {
             for (Type type = from.GetType(); type != null && type != typeof(Object); type = type.BaseType)
             {
+                if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) continue;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly && type.Assembly == typeof(Object).Assembly) continue;
