@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The player's side of the host: runs frames, prints the screen whenever it changes and plays the
-/// hands read from stdin (click NAME, type NAME TEXT, key NAME, back, wait SECONDS, screen, quit).
+/// hands read from stdin (click NAME, type NAME TEXT, key NAME, back, drag NAME FROM_X TO_X, wait SECONDS, screen, quit).
 /// A mode hands in its own commands through <c>extra</c>; it returns false for a command it doesn't know.
 /// </summary>
 public static class Host
@@ -76,6 +76,7 @@ public static class Host
             case "type": if (args.Length < 1 || !EngineHost.TypeText(args[0], string.Join(" ", args[1..]))) Console.WriteLine("nothing to type into"); break;
             case "key": EngineHost.PressKey(string.Join(" ", args)); break;
             case "back": EngineHost.PressKey("escape"); break;
+            case "drag": if (args.Length < 3 || !EngineHost.Drag(string.Join(" ", args[..^2]), float.Parse(args[^2], CultureInfo.InvariantCulture), float.Parse(args[^1], CultureInfo.InvariantCulture))) Console.WriteLine("nothing to drag"); break;
             case "wait": Step(float.Parse(args[0], CultureInfo.InvariantCulture)); break;
             case "screen": lastScreen = EngineHost.ScreenText(); Print(lastScreen); break;
             default:

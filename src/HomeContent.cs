@@ -1,0 +1,6 @@
+public class HomeContent
+{
+    public class BannerData
+    {
+    }
+}

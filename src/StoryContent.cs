@@ -1,0 +1,6 @@
+public class StoryContent
+{
+    public class StoryPassCooldownTimerData
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// A scroll rect that tells its listeners where a drag began and where it ended.
+/// </summary>
+public class UITwoWayScroll : ScrollRect, IBeginDragHandler, IEndDragHandler
+{
+    Action<Vector2> onBeginDrag;
+    Action<Vector2> onEndDrag;
+
+    public void AddOnBeginDragListener(Action<Vector2> listener)
+    {
+        onBeginDrag += listener;
+    }
+
+    public void AddOnEndDragListener(Action<Vector2> listener)
+    {
+        onEndDrag += listener;
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        onBeginDrag?.Invoke(eventData.position);
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        onEndDrag?.Invoke(eventData.position);
+    }
+}
