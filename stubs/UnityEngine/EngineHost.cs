@@ -265,6 +265,25 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>Drags the named object from pointer x fromX to toX: begin-drag, drag and end-drag handlers, the pointer moved between. Returns whether anything took it.</summary>
+        public static bool Drag(string name, float fromX, float toX)
+        {
+            foreach (GameObject go in FindAll(name).ToList())
+            {
+                var handlers = go.GetComponents<EventSystems.IEventSystemHandler>().Where(h => h is not Behaviour b || b.isActiveAndEnabled).ToList();
+                if (!handlers.Any(h => h is EventSystems.IBeginDragHandler || h is EventSystems.IDragHandler || h is EventSystems.IEndDragHandler)) continue;
+                InputSystem.Vector2Control pointer = InputSystem.Pointer.current.position;
+                pointer.value = new Vector2(fromX, pointer.value.y);
+                foreach (var h in handlers.OfType<EventSystems.IBeginDragHandler>()) h.OnBeginDrag(new EventSystems.PointerEventData { position = pointer.value });
+                pointer.value = new Vector2(toX, pointer.value.y);
+                var data = new EventSystems.PointerEventData { position = pointer.value, delta = new Vector2(toX - fromX, 0) };
+                foreach (var h in handlers.OfType<EventSystems.IDragHandler>()) h.OnDrag(data);
+                foreach (var h in handlers.OfType<EventSystems.IEndDragHandler>()) h.OnEndDrag(data);
+                return true;
+            }
+            return false;
+        }
+
         /// <summary>Types text into the named input field, as if the player finished editing it.</summary>
         public static bool TypeText(string name, string text)
         {
