@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// A scroll rect that tells its listeners where a drag began and where it ended.
 /// </summary>
-public class UITwoWayScroll : ScrollRect, IBeginDragHandler, IEndDragHandler
+public class UITwoWayScroll : ScrollRect
 {
     Action<Vector2> onBeginDrag;
     Action<Vector2> onEndDrag;
@@ -21,13 +21,15 @@ public class UITwoWayScroll : ScrollRect, IBeginDragHandler, IEndDragHandler
         onEndDrag += listener;
     }
 
-    public void OnBeginDrag(PointerEventData eventData)
+    public override void OnBeginDrag(PointerEventData eventData)
     {
+        base.OnBeginDrag(eventData);
         onBeginDrag?.Invoke(eventData.position);
     }
 
-    public void OnEndDrag(PointerEventData eventData)
+    public override void OnEndDrag(PointerEventData eventData)
     {
+        base.OnEndDrag(eventData);
         onEndDrag?.Invoke(eventData.position);
     }
 }

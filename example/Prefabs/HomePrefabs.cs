@@ -24,11 +24,13 @@ public static class HomePrefabs
         var root = Node("CategoryContent", null, 1080, 1920);
         var view = root.AddComponent<UICategoryContent>();
         var scroll = Node("Scroll", root, 1080, 1920).AddComponent<HomeStoryContentScrollRect>();
+        scroll.horizontal = false;
         scroll.viewport = Rect(Node("Viewport", scroll.gameObject, 1080, 1920));
         scroll.content = Rect(Node("Content", scroll.viewport.gameObject, 1080, 4000));
         var tabs = Node("Tabs", scroll.content.gameObject, 1080, 100);
         var pager = Node("Pager", scroll.content.gameObject, 1080, 1920);
         var pagerScroll = pager.AddComponent<UITwoWayScroll>();
+        pagerScroll.vertical = false;
         pagerScroll.viewport = Rect(pager);
         var pages = Node("Pages", pager, 1080, 1920);
         pagerScroll.content = Rect(pages);
