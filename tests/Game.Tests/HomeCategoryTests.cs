@@ -89,7 +89,7 @@ public class HomeCategoryTests : EngineTest
 
         Assert.False(Child(pages.GetChild(6), "SeeAll").gameObject.activeSelf);
         EngineHost.Click("Stories/Story3");
-        EngineHost.Click("SeeAll");
+        EngineHost.Click("Category(Clone)/SeeAll");
         Assert.Equal(new[] { "open Story 3", "see all A" }, log);
     }
 
