@@ -31,12 +31,14 @@ public class CaptureScreenBlocker : MonoBehaviour
     private void Awake()
     {
         AppStateEventNotifier.AppStateChanged += OnAppStateChange;
+        SetupRestrictKeyObserver();
     }
 
 
     private void OnDestroy()
     {
         AppStateEventNotifier.AppStateChanged -= OnAppStateChange;
+        CleanupRestrictKeyObserver();
         DisableSecureMode();
     }
 
