@@ -1,6 +1,10 @@
-// Stand-in for Unity's UnityEvent: runtime listeners, invoked in the order added.
+// Stand-in for Unity's UnityEvent: persistent calls (set up in a prefab, kept by Instantiate and pointed at the
+// copy), then runtime listeners (not copied), each invoked in the order added.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -12,14 +16,27 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
+        [NonSerialized] internal readonly List<(Object target, MethodInfo method)> persistentCalls = new List<(Object, MethodInfo)>();
 
         public void RemoveAllListeners() => listeners.Clear();
         public int GetListenerCount() => listeners.Count;
+        public int GetPersistentEventCount() => persistentCalls.Count;
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d)
         {
             int i = listeners.FindLastIndex(l => l.Equals(d));
             if (i >= 0) listeners.RemoveAt(i);
+        }
+
+        /// <summary>Runs the persistent calls (a call whose target is gone is skipped); the runtime listeners run after.</summary>
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var (target, method) in persistentCalls.ToArray())
+            {
+                if (!target) continue;
+                try { method.Invoke(target, method.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray()); }
+                catch (TargetInvocationException ex) { ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); }
+            }
         }
     }
 
@@ -30,6 +47,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in listeners.ToArray()) ((UnityAction)d)();
         }
     }
@@ -41,6 +59,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (Delegate d in listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
         }
     }

@@ -157,7 +157,9 @@ namespace UnityEngine
                     for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map), i);
                     return na;
                 case Events.UnityEventBase e:
-                    return Activator.CreateInstance(e.GetType());
+                    var fresh = (Events.UnityEventBase)Activator.CreateInstance(e.GetType());
+                    foreach (var (target, method) in e.persistentCalls) fresh.persistentCalls.Add(((Object)Remap(target, map), method));
+                    return fresh;
                 case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
                     IList nl = (IList)Activator.CreateInstance(value.GetType());
                     foreach (object item in list) nl.Add(Remap(item, map));
