@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class Host
 {
-    private static string lastScreen = "";
+    private static string lastScreen;
 
     public static void Loop(Func<string, string[], bool> extra = null)
     {

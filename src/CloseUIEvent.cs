@@ -3,10 +3,16 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the windows that close themselves: DoClose takes the window away, then runs onClosed.
+/// The parameterless form is the one a close button's click is wired to.
 /// </summary>
 public class CloseUIEvent : MonoBehaviour
 {
-    public virtual void DoClose(Action onClosed = null)
+    public void DoClose()
+    {
+        DoClose(null);
+    }
+
+    public virtual void DoClose(Action onClosed)
     {
         Destroy(gameObject);
         onClosed?.Invoke();
