@@ -1,9 +1,6 @@
 using Dml.AddressableAssets;
 using UnityEngine;
 using System;
-using Dml.ImageUtility;
-using UnityEngine.AddressableAssets;
-using UnityEngine.AddressableAssets.ResourceLocators;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using Object = System.Object;
 
