@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
@@ -24,6 +25,8 @@ public class GameConnector : MonoBehaviour
     private TcpClient client;
     private StreamWriter writer;
     private long lastRecvTime;
+
+    private static readonly JsonSerializerOptions PacketText = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
     public bool IsConnected => client != null && client.Connected;
 
@@ -89,7 +92,7 @@ public class GameConnector : MonoBehaviour
     {
         try
         {
-            writer.WriteLine(packet.ToJsonString());
+            writer.WriteLine(packet.ToJsonString(PacketText));
         }
         catch (Exception e) when (e is IOException || e is ObjectDisposedException)
         {

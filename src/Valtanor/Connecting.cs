@@ -37,14 +37,11 @@ namespace Valtanor
             {
                 connectingObj.GetComponent<UIDialogBase>().RemoveBackAction();
                 UI = connectingObj.GetComponent<UIDialogBase>();
-
+                if (destroy_t > 0 && UI != null) 
+                {
+                    UI.StartCoroutine(CloseDelay( destroy_t));
+                }
             });
-            // UI is set only inside the load callback, so the auto-close coroutine is scheduled
-            // only if that callback has already run by the time this line is reached.
-            if (destroy_t > 0 && UI != null) 
-			{
-                UI.StartCoroutine(CloseDelay( destroy_t));
-            }
         }
 
         public static void CloseDelay() 
