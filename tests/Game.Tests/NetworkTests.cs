@@ -153,3 +153,51 @@ public class PacketTests : ServerTest
         Assert.Empty(Got("ping"));
     }
 }
+
+public class ConnectingTests : EngineTest
+{
+    private readonly ResourceLoader loader = new ResourceLoader();
+
+    public ConnectingTests()
+    {
+        NetPrefabs.Register();
+    }
+
+    private static int Spinners() => EngineHost.FindAll("ConnectingDialog(Clone)").Count();
+
+    [Fact]
+    public void OneSpinnerAtATimeThatTheBackKeyLeavesAndCloseTakesAtOnce()
+    {
+        Connecting.Create("connecting", loader);
+        EngineHost.Run(0.1f);
+        Connecting.Create("connecting", loader);
+        EngineHost.PressKey("escape");
+        EngineHost.Run(0.1f);
+        Assert.Equal(1, Spinners());
+        Connecting.Close();
+        EngineHost.Frame();
+        Assert.Equal(0, Spinners());
+    }
+
+    [Fact]
+    public void CloseDelayKeepsItUpFourTenthsFromCreate()
+    {
+        Connecting.Create("connecting", loader);
+        EngineHost.Run(0.1f);
+        Connecting.CloseDelay();
+        EngineHost.Run(0.35f);
+        Assert.Equal(1, Spinners());
+        EngineHost.Run(0.1f);
+        Assert.Equal(0, Spinners());
+    }
+
+    [Fact]
+    public void DestroyTimeClosesItByItself()
+    {
+        Connecting.Create("connecting", loader, 1f);
+        EngineHost.Run(0.9f);
+        Assert.Equal(1, Spinners());
+        EngineHost.Run(0.2f);
+        Assert.Equal(0, Spinners());
+    }
+}
