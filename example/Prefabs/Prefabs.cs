@@ -7,5 +7,6 @@ public static class Prefabs
     public static void RegisterAll()
     {
         CorePrefabs.Register();
+        NetPrefabs.Register();
     }
 }
