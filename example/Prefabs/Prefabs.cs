@@ -7,5 +7,7 @@ public static class Prefabs
     public static void RegisterAll()
     {
         HomePrefabs.Register();
+        CorePrefabs.Register();
+        NetPrefabs.Register();
     }
 }
