@@ -69,18 +69,21 @@ public class StoryMode
         var function = new NovelPlayer.Function
         {
             PreloadResourceFunc = (commands, done) => Preloader.Preload(commands, done),
-            LogMessage = (name, message, overrideName) => History.Add($"{overrideName ?? name}: {message}"),
+            LogMessage = (name, message, overrideName) => History.Add(Said(name, message, overrideName)),
             ExcuteFunctionInMessageFunc = message => message,
             IsSkip = () => Time.timeScale > 1f,
         };
         Player = new NovelPlayer(function, Callbacks(), null);
         runner = new GameObject("Story").AddComponent<StoryRunner>();
-        Player.Start(runner);
     }
 
+    /// <summary>
+    /// Starts the player on the commands from the label (once; history goes in before).
+    /// </summary>
     public void Play(string label)
     {
         Player.AddDialogCommand(LocalStoryHelper.GetCommandUntilAskFromLabel(label).ToList());
+        Player.Start(runner);
     }
 
     /// <summary>
@@ -113,6 +116,11 @@ public class StoryMode
             case "skip":
                 Utility.SetGameSpeed(Time.timeScale > 1f ? 1 : 8);
                 print(Time.timeScale > 1f ? "Skip on" : "Skip off");
+                // Skipping reads on past the message on screen too.
+                if (Time.timeScale > 1f)
+                {
+                    Player.Next();
+                }
                 return true;
         }
 
@@ -137,7 +145,7 @@ public class StoryMode
             RemoveCharacterCallback = slot => print($"Character {(RoomCommand.NovelCharacterCommand.Position)slot} none"),
             ShowMessageCallback = (name, message, overrideName) =>
             {
-                print((overrideName ?? name) == null ? message : $"{overrideName ?? name}: {message}");
+                print(Said(name, message, overrideName));
                 if (Time.timeScale > 1f)
                 {
                     Player.Next();
@@ -158,6 +166,11 @@ public class StoryMode
             EndCallback = () => print("End"),
             ShowSaveCheckpoint = () => print("Save checkpoint?"),
         };
+    }
+
+    static string Said(string name, string message, string overrideName)
+    {
+        return (overrideName ?? name) == null ? message : $"{overrideName ?? name}: {message}";
     }
 
     /// <summary>
