@@ -13,14 +13,14 @@ using UnityEngine;
 /// </summary>
 public class StoryMode
 {
+    /// <summary>The external catalog, and the name of the config in it.</summary>
     public const string Catalog = "story";
-    public const string Config = "story";
+    public const float FadeSeconds = 0.5f;
 
     public NovelPlayer Player { get; }
     public RoomResourcePreloader Preloader { get; private set; }
     /// <summary>The backlog: every message logged, "name: text".</summary>
     public List<string> History { get; } = new List<string>();
-    public float FadeSeconds { get; set; } = 0.5f;
 
     readonly Action<string> print;
     readonly MonoBehaviour runner;
@@ -53,7 +53,7 @@ public class StoryMode
             }
 
             var loader = new RemoteAssetsLoader(external, addressables);
-            loader.LoadConfigs(Config, text =>
+            loader.LoadConfigs(Catalog, text =>
             {
                 config = AssetsConfig.Parse(text?.text);
                 Preloader = new RoomResourcePreloader(loader, config);
@@ -141,7 +141,7 @@ public class StoryMode
             RemoveCGCallback = fade => print("CG none"),
             SetImageCallback = (key, name, done) => Fade("Image " + Shown<Sprite>(key, name), done),
             RemoveImageCallback = done => Fade("Image none", done),
-            SetCharacterCallback = (slot, key, actKey, name, act, transition) => print($"Character {(RoomCommand.NovelCharacterCommand.Position)slot} {Character(key, actKey, name, act)} {transition}".TrimEnd()),
+            SetCharacterCallback = (slot, key, actKey, name, act, transition) => print($"Character {(RoomCommand.NovelCharacterCommand.Position)slot} {Shown<GameObject>(key, config.GetCharacterData(name).Model)} {act} {transition}".TrimEnd()),
             RemoveCharacterCallback = slot => print($"Character {(RoomCommand.NovelCharacterCommand.Position)slot} none"),
             ShowMessageCallback = (name, message, overrideName) =>
             {
@@ -179,17 +179,6 @@ public class StoryMode
     string Shown<T>(string key, string name)
     {
         return Preloader.Get<T>(key, name) != null ? name : name + " (not loaded)";
-    }
-
-    /// <summary>
-    /// A character shows its model, and its act sprite when the config gives the act one.
-    /// </summary>
-    string Character(string key, string actKey, string name, string act)
-    {
-        var data = config.GetCharacterData(name);
-        bool loaded = Preloader.Get<GameObject>(key, data.Model) != null
-            && (data.HaveAnimation || !data.Action.Contains(act) || Preloader.Get<Sprite>(actKey, $"{data.Model}-{act}") != null);
-        return $"{name} {act}" + (loaded ? "" : " (not loaded)");
     }
 
     void Fade(string line, Action done)

@@ -49,7 +49,7 @@ public class StoryPlayTests : EngineTest
         mode.Play("start");
 
         RunUntilLine("Image map");
-        Assert.True(RunUntilLine("girl01: Hi") >= mode.FadeSeconds);
+        Assert.True(RunUntilLine("girl01: Hi") >= StoryMode.FadeSeconds);
         Assert.Equal(new[] { "BG forest", "Character Left girl01 smile fade", "Music theme", "Sound door", "CG sunset", "Image map", "girl01: Hi" }, lines);
         EngineHost.Run(1);
         Assert.Equal("girl01: Hi", lines.Last());

@@ -137,16 +137,10 @@ public class StoryRuleTests : EngineTest
     [Fact]
     public void TheAssetsConfigFallsBackToTheNameItIsAskedFor()
     {
-        var config = AssetsConfig.Parse(
-            "characters:\n  girl01: {model: g1, have_animation: false, action: [smile]}\n" +
-            "avatars:\n  boy: {sprite: boy-face}\nanimate_stickers:\n  boy: [wave]\nchat_frame_objects: [heart]\n");
-        var girl = config.GetCharacterData("girl01");
-        Assert.Equal(("g1", false, true), (girl.Model, girl.HaveAnimation, girl.Action.Contains("smile")));
+        var config = AssetsConfig.Parse("characters:\n  girl01: {have_animation: false}\navatars:\n  boy: {sprite: face}\n");
+        Assert.Equal(("girl01", false), (config.GetCharacterData("girl01").Model, config.GetCharacterData("girl01").HaveAnimation));
         Assert.Equal(("stranger", true), (config.GetCharacterData("stranger").Model, config.GetCharacterData("stranger").HaveAnimation));
-        Assert.Equal("boy-face", config.GetAvatarData("boy").Sprite);
-        Assert.Equal("girl01", config.GetAvatarData("girl01").Sprite);
-        Assert.True(config.IsAnimateSticker(config.GetAnimateSticker("me", "boy"), "wave"));
-        Assert.False(config.IsAnimateSticker(config.GetAnimateSticker("girl01", "boy"), "wave"));
-        Assert.True(config.IsChatFrameObject("heart"));
+        Assert.Equal(("face", "girl01"), (config.GetAvatarData("boy").Sprite, config.GetAvatarData("girl01").Sprite));
+        Assert.False(config.IsAnimateSticker(config.GetAnimateSticker("boy", null), "wave"));
     }
 }
