@@ -6,5 +6,7 @@ public static class Prefabs
 {
     public static void RegisterAll()
     {
+        CorePrefabs.Register();
+        NetPrefabs.Register();
     }
 }
