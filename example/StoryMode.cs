@@ -63,7 +63,7 @@ public class StoryMode
 
         // The scene's loading step: every label's assets, so a goto needs no loading.
         bool loaded = false;
-        Preloader.Preload(LocalStoryHelper.Labels.SelectMany(LocalStoryHelper.GetCommandUntilAskFromLabel).ToList(), () => loaded = true);
+        Preloader.Preload(LocalStoryHelper.Labels.SelectMany(LocalStoryHelper.GetCommandUntilAskFromLabel).Distinct().ToList(), () => loaded = true);
         EngineHost.RunUntil(() => loaded);
 
         var function = new NovelPlayer.Function
