@@ -15,4 +15,12 @@ public static class Utility
         blocker.AddComponent<Image>().color = new Color(0, 0, 0, 0);
         return blocker;
     }
+
+    /// <summary>
+    /// Scales game time: 1 is normal speed, higher runs delays and fades faster.
+    /// </summary>
+    public static void SetGameSpeed(float speed)
+    {
+        Time.timeScale = speed;
+    }
 }
