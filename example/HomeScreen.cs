@@ -23,6 +23,7 @@ public static class HomeScreen
             StoryData = Stories(1, 2).Select(s => Param(s, cb => loader.LoadContinueStoryThumbnail(s.Thumbnail, cb), open)).ToArray(),
             OnSeeAll = () => Console.WriteLine("see all: continue reading")
         });
+        // The home data comes in a later frame than the continue row, so the placeholder page is gone.
         EngineHost.Frame();
         content.SetupCagetoryContent(1, new[] { ("Romance", 10), ("Fantasy", 3), ("Horror", 2) }.Select((c, i) => new UICategoryContent.CategoryParam
         {
