@@ -6,5 +6,6 @@ public static class Prefabs
 {
     public static void RegisterAll()
     {
+        AssetPrefabs.Register();
     }
 }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using Dml.AddressableAssets;
 using Resource;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class AssetLoadingTests : EngineTest
 {
@@ -147,5 +149,121 @@ public class AssetLoadingTests : EngineTest
 
         Assert.Equal("default_continue", thumbnail.name);
         Assert.Equal("theme", bgm.name);
+    }
+
+    [Fact]
+    public void LoadAndNewUIBlocksTheScreenUntilTheCopyIsUpUnderItsParent()
+    {
+        AssetPrefabs.Register();
+        var parent = new GameObject("Canvas");
+        GameObject dialog = null;
+
+        new ResourceLoader().LoadAndNewUI("FatalErrorDialog", go => dialog = go, parent.transform);
+        Assert.NotNull(EngineHost.Find("BlockingScreen"));
+        Assert.True(EngineHost.RunUntil(() => dialog != null));
+
+        Assert.Null(EngineHost.Find("BlockingScreen"));
+        Assert.Same(parent.transform, dialog.transform.parent);
+        Assert.Equal("FatalErrorDialog(Clone)", dialog.name);
+    }
+
+    [Fact]
+    public void MissingUIPrefabThrows()
+    {
+        new ResourceLoader().LoadAndNewUI("Nope", _ => { });
+
+        var error = Assert.Throws<Exception>(() => EngineHost.Run(0.1f));
+        Assert.Equal("ui resource missing : Nope", error.Message);
+    }
+
+    private class CountedAsset : ILoadedAsset<Sprite>
+    {
+        public int Released;
+        public Sprite Asset => null;
+        public void Release() => Released++;
+    }
+
+    [Fact]
+    public void AutoReleaseHandsTheAssetsBackWhenTheCopyIsDestroyed()
+    {
+        var asset = new CountedAsset();
+        var copy = new GameObject("Copy");
+        ResourceAutoRelease.Attach(copy, asset, null);
+        EngineHost.Frame();
+        Assert.Equal(0, asset.Released);
+
+        Object.Destroy(copy);
+        EngineHost.Frame();
+        Assert.Equal(1, asset.Released);
+    }
+
+    [Fact]
+    public void UnreachableAssetServerOpensTheFatalErrorDialogWhoseButtonRetries()
+    {
+        AssetPrefabs.Register();
+        var addressables = new Addressables();
+        var dialogs = new DialogBuilder(new ResourceLoader(addressables, null, new Database()));
+        var handle = new AddressableLoadFailHandle(() => dialogs);
+        var got = new List<LoadedAsset<Sprite>>();
+
+        addressables.LoadAsset<Sprite>("bg/room", r => handle.Handle(r, got.Add));
+        Assert.True(EngineHost.RunUntil(() => EngineHost.Find("FatalErrorDialog(Clone)") != null));
+        Assert.Contains("\"err-connect-to-asset-serverbg/room\"", EngineHost.ScreenText());
+        Assert.Empty(got);
+
+        Asset("Addressables/bg/room");
+        Assert.True(EngineHost.Click("Confirm"));
+        Assert.True(EngineHost.RunUntil(() => got.Count == 1));
+        Assert.Equal("room", got[0].Asset.name);
+        Assert.Null(EngineHost.Find("FatalErrorDialog(Clone)"));
+    }
+
+    [Fact]
+    public void LoadedOrMissingAssetGoesStraightToTheCallback()
+    {
+        Asset("Addressables/bg/room");
+        var addressables = new Addressables();
+        var handle = new AddressableLoadFailHandle(() => throw new InvalidOperationException("no dialog here"));
+        var got = new List<LoadedAsset<Sprite>>();
+
+        addressables.LoadAsset<Sprite>("bg/room", r => handle.Handle(r, got.Add));
+        addressables.LoadAsset<Sprite>("bg/none", r => handle.Handle(r, got.Add));
+        EngineHost.Run(0.1f);
+
+        Assert.Equal("room", got[0].Asset.name);
+        Assert.Null(got[1]);
+    }
+
+    private static string TextOf(string name) => EngineHost.Find(name).GetComponent<Text>().text;
+
+    [Fact]
+    public void ServerInfoIsFoundOrMadeAndShowsServerChannelAndBundles()
+    {
+        var placed = AssetPrefabs.ServerInfo().GetComponent<TextGameServer>();
+        Assert.Same(placed, TextGameServer.Instance);
+        Object.DestroyImmediate(placed.gameObject);
+
+        var made = TextGameServer.Instance;
+        made.UpdateServer("asia-1", 2);
+        Assert.Equal($"Server: asia-1 Channel : 2\nBundle: {Addressables.EntryPoint}\nExternal Bundle: {Addressables.ExternalEntryPoint}", TextOf("ServerInfo"));
+        made.UpdateServer("asia-1", 3);
+        Assert.Equal("", TextOf("ServerInfo"));
+    }
+
+    [Fact]
+    public void AdsTimerIsSetUpOnceThenUpdatedAndEmptiesWhenItRunsOut()
+    {
+        var info = AssetPrefabs.ServerInfo().GetComponent<TextGameServer>();
+        info.SetupTimer(1, 5, DateTime.Now.AddSeconds(64.5));
+        EngineHost.Run(2f);
+        Assert.Equal("(1/5)", TextOf("AdsCount"));
+        Assert.Equal("Test ads regen: 00:01:03", TextOf("AdsRegen"));
+
+        info.SetupTimer(2, 5, DateTime.Now.AddSeconds(1.5));
+        Assert.Equal("(2/5)", TextOf("AdsCount"));
+        Assert.Equal("Test ads regen: 00:00:02", TextOf("AdsRegen"));
+        Assert.Equal(1, EngineHost.Find("AdsRegen").GetComponent<CountdownTimerUI>().OnTimeEmpty.GetListenerCount());
+        EngineHost.Run(2f);
+        Assert.Equal("", TextOf("AdsRegen"));
     }
 }
