@@ -7,5 +7,7 @@ public static class Prefabs
     public static void RegisterAll()
     {
         AssetPrefabs.Register();
+        CorePrefabs.Register();
+        NetPrefabs.Register();
     }
 }
