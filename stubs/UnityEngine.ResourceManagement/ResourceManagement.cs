@@ -40,10 +40,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal AsyncOperationHandle(ResourceOperation op) { this.op = op; }
 
-        public bool IsDone => op != null && op.done;
         public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
         public float PercentComplete => op?.percent ?? 0f;
-        public object Result => op?.result;
 
         /// <summary>Raised when the operation completes; at once when it already has.</summary>
         public event Action<AsyncOperationHandle> Completed
@@ -59,9 +57,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal AsyncOperationHandle(ResourceOperation op) { this.op = op; }
 
-        public bool IsDone => op != null && op.done;
         public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
-        public float PercentComplete => op?.percent ?? 0f;
         public TObject Result => op?.result is TObject r ? r : default;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
@@ -69,8 +65,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             add { AsyncOperationHandle<TObject> self = this; op.OnCompleted(() => value(self)); }
             remove { }
         }
-
-        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => new AsyncOperationHandle(handle.op);
     }
 }
 
