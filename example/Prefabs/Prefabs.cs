@@ -7,6 +7,7 @@ public static class Prefabs
     public static void RegisterAll()
     {
         HomePrefabs.Register();
+        AssetPrefabs.Register();
         CorePrefabs.Register();
         NetPrefabs.Register();
     }
