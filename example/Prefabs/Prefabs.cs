@@ -6,5 +6,9 @@ public static class Prefabs
 {
     public static void RegisterAll()
     {
+        HomePrefabs.Register();
+        AssetPrefabs.Register();
+        CorePrefabs.Register();
+        NetPrefabs.Register();
     }
 }
