@@ -43,5 +43,6 @@ namespace UnityEngine
 
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
+        internal override string Describe() => isPlaying ? "[playing " + clip.name + "]" : null;
     }
 }
