@@ -70,6 +70,15 @@ public static class NetworkHelper
         Send(new JsonObject { ["cmd"] = "login_guest", ["id"] = id, ["password"] = password });
     }
 
+    /// <summary>
+    /// Login with a sign-in service's user id and token; the server answers "login_token" as it does
+    /// "login_guest".
+    /// </summary>
+    public static void SendLoginToken(string type, string userId, string token)
+    {
+        Send(new JsonObject { ["cmd"] = "login_token", ["type"] = type, ["user_id"] = userId, ["token"] = token });
+    }
+
     private static void Send(JsonObject packet)
     {
         GameConnector connector = GameConnector.Current;

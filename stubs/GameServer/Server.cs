@@ -1,7 +1,7 @@
 // Stands in for the game's server, which is not rebuilt here: TCP on the loopback address, one JSON
 // object a line with its command name in "cmd". It prints every packet it gets, answers ping with pong,
-// issues guest ids with passwords (login_new_user) and accepts only those logins (login_guest); Silent
-// makes it stop answering.
+// issues guest ids with passwords (login_new_user) and accepts only those logins (login_guest; login_token
+// is refused); Silent makes it stop answering.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -106,6 +106,8 @@ namespace GameServer
                     return ok
                         ? new JsonObject { ["cmd"] = name, ["ok"] = true, ["id"] = packet["id"].DeepClone() }
                         : new JsonObject { ["cmd"] = name, ["ok"] = false, ["error"] = "unknown guest id or wrong password" };
+                case "login_token":
+                    return new JsonObject { ["cmd"] = name, ["ok"] = false, ["error"] = "no account for this sign-in" };
                 default:
                     return null;
             }
