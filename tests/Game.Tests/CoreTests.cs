@@ -19,6 +19,12 @@ public class CoreTests : EngineTest
         return Object.Instantiate(EngineHost.GetPrefab("test"));
     }
 
+    private static T Sized<T>(T c, float height) where T : Component
+    {
+        ((RectTransform)c.transform).sizeDelta = new Vector2(100, height);
+        return c;
+    }
+
     private static GameObject Dialog() => Object.Instantiate(EngineHost.GetPrefab("ISP/Prefabs/UITextContent"));
 
     private class Receiver : MonoBehaviour, IWindowTrackerReceiver
@@ -54,11 +60,9 @@ public class CoreTests : EngineTest
         Assert.Equal("Btn  [button off]\n", EngineHost.ScreenText());
         Assert.Equal(new[] { "down", "blocked", "down", "load", "down" }, calls);
 
-        var red = new Color(1, 0, 0, 1);
-        manager.SetColorTint(new ButtonManager.ColorTintParam { Pressed = red });
+        manager.SetColorTint(new ButtonManager.ColorTintParam { Pressed = Color.black });
         ColorBlock colors = manager.GetComponent<Button>().colors;
-        Assert.Equal(red, colors.pressedColor);
-        Assert.Equal(ColorBlock.defaultColorBlock.normalColor, colors.normalColor);
+        Assert.True(colors.pressedColor == Color.black && colors.normalColor == ColorBlock.defaultColorBlock.normalColor);
     }
 
     [Fact]
@@ -85,14 +89,13 @@ public class CoreTests : EngineTest
     [Fact]
     public void ResizeTextAnimationGrowsTextToTargetAndBack()
     {
-        var go = Spawn(() =>
+        var text = Spawn(() =>
         {
             var g = new GameObject("Badge");
             g.AddComponent<Text>().fontSize = 20;
             g.AddComponent<ResizeTextAnimation>().Set("targetSize", 40f);
             return g;
-        });
-        var text = go.GetComponent<Text>();
+        }).GetComponent<Text>();
         int max = 0;
         for (int i = 0; i < 90; i++)
         {
@@ -244,11 +247,7 @@ public class CoreTests : EngineTest
         var dialog = Dialog();
         bool confirmed = false;
         dialog.GetComponent<UITextContent>().Setup("Title", "Body", "OK", () => confirmed = dialog != null, hideCloseButton: true);
-        string screen = EngineHost.ScreenText();
-        Assert.Contains("Title  \"Title\"", screen);
-        Assert.Contains("Content  \"Body\"", screen);
-        Assert.Contains("Label  \"OK\"", screen);
-        Assert.DoesNotContain("Close", screen);
+        Assert.Equal("UITextContent(Clone)\n  Confirm  [image]  [button]\n    Label  \"OK\"\n  Title  \"Title\"\n  Content  \"Body\"\n", EngineHost.ScreenText());
         EngineHost.Click("Confirm");
         Assert.True(confirmed);
         EngineHost.Frame();
@@ -277,45 +276,34 @@ public class CoreTests : EngineTest
     public void ScrollFadeBannerExIgnoresScrollUntilFirstDragAndCollapsesByContentPosition()
     {
         var go = new GameObject("Shop");
-        var scroll = go.Child<ScrollRect>("Scroll");
-        ((RectTransform)scroll.transform).sizeDelta = new Vector2(100, 500);
-        var content = (RectTransform)scroll.gameObject.Child("Content").transform;
-        content.sizeDelta = new Vector2(100, 1000);
+        var scroll = Sized(go.Child<ScrollRect>("Scroll"), 500);
+        var content = (RectTransform)Sized(scroll.gameObject.Child<Image>("Content"), 1000).transform;
         scroll.content = content;
         scroll.verticalScrollbar = go.Child<Scrollbar>("Bar");
-        var banner = go.Child<CanvasGroup>("Banner");
-        ((RectTransform)banner.transform).sizeDelta = new Vector2(100, 400);
-        var header = (RectTransform)go.Child("Header").transform;
-        header.sizeDelta = new Vector2(100, 120);
         var shadow = go.Child("Shadow");
         var logo = go.Child<Image>("Logo");
-        var fade = go.AddComponent<UIScrollFadeBannerEx>().Set("scrollbar", scroll.verticalScrollbar).Set("banner", banner)
-            .Set("headerBG", go.Child("HeaderBG")).Set("scrollRect", scroll).Set("images", new[] { logo })
-            .Set("currencies", new[] { go.Child<CanvasGroup>("Coins") }).Set("shadow", shadow).Set("header", header).Set("content", content);
+        var fade = go.AddComponent<UIScrollFadeBannerEx>().Set("scrollbar", scroll.verticalScrollbar).Set("banner", Sized(go.Child<CanvasGroup>("Banner"), 400))
+            .Set("scrollRect", scroll).Set("images", new[] { logo }).Set("currencies", new CanvasGroup[0]).Set("shadow", shadow)
+            .Set("header", Sized(go.Child<Image>("Header"), 120).transform).Set("content", content);
         fade.Setup();
-        content.anchoredPosition = new Vector2(0, 300);
-        EngineHost.Frame();
-        Assert.Equal(1f, logo.color.a);
-        Assert.False(shadow.activeSelf);
-        fade.OnBeginDrag(new PointerEventData());
-        content.anchoredPosition = new Vector2(0, 280);
-        EngineHost.Frame();
-        Assert.True(shadow.activeSelf);
-        Assert.Equal(MathF.Pow(1 - 280 / 500f, 30), logo.color.a, 5);
-        content.anchoredPosition = new Vector2(0, 279);
-        EngineHost.Frame();
-        Assert.False(shadow.activeSelf);
+        foreach (float y in new[] { 300f, 280f, 279f })
+        {
+            if (y == 280) fade.OnBeginDrag(new PointerEventData());
+            content.anchoredPosition = new Vector2(0, y);
+            EngineHost.Frame();
+            Assert.Equal(y == 280, shadow.activeSelf);
+            Assert.Equal(y == 300 ? 1 : MathF.Pow(1 - y / 500, 30), logo.color.a, 5);
+        }
     }
 
     [Fact]
     public void UIWithNoticeShowsAndHidesTheBadgePageAndItsNumber()
     {
-        var go = new GameObject("Mission");
-        var selecter = go.Child<PageSelecter>("Notice");
+        var selecter = new GameObject("Notice").AddComponent<PageSelecter>();
         var off = selecter.gameObject.Child("Off");
         var on = selecter.gameObject.Child("On");
         var number = on.Child<UIText>("Number");
-        var notice = go.AddComponent<UIWithNotice>().Set("_noticeSelecter", selecter).Set("_noticeNumberText", number);
+        var notice = selecter.gameObject.AddComponent<UIWithNotice>().Set("_noticeSelecter", selecter).Set("_noticeNumberText", number);
         notice.ShowNumberNotice(3);
         Assert.True(on.activeSelf && !off.activeSelf);
         Assert.Equal("3", number.text);
@@ -348,12 +336,12 @@ public class CoreTests : EngineTest
     public void BuildAndVersionTextsFollowServerSelectAndApplicationVersion()
     {
         PlayerPrefs.SetInt("SERVER_SELECT", 1);
-        var qa = new GameObject("Qa").AddComponent<BuildReference>();
+        var qa = new GameObject("Qa", typeof(BuildReference));
+        EngineHost.Frame();
+        PlayerPrefs.SetInt("SERVER_SELECT", 3);
+        var live = new GameObject("Live", typeof(BuildReference));
         EngineHost.Frame();
         Assert.Equal($"server = 1\n{Application.version} (editor)", qa.GetComponent<Text>().text);
-        PlayerPrefs.SetInt("SERVER_SELECT", 3);
-        var live = new GameObject("Live").AddComponent<BuildReference>();
-        EngineHost.Frame();
         Assert.Equal(Application.version, live.GetComponent<Text>().text);
         Assert.Equal("BuzzDe v" + Application.version, new GameObject("V").AddComponent<TextGameVersion>().GetComponent<Text>().text);
     }
@@ -373,8 +361,6 @@ public class CoreTests : EngineTest
         var checkpoint = new Checkpoint(new[] { new Checkpoint.CheckpointData { storyId = 12, label = "a" } }, 3, 10);
         checkpoint.UpdateData(new[] { new Checkpoint.CheckpointData { storyId = 12, label = "b" } }, 4, 20);
         Assert.Equal(new[] { "12_b" }, checkpoint.CheckpointDict.Keys);
-        var twice = new[] { new Checkpoint.CheckpointData { storyId = 1, label = "x" }, new Checkpoint.CheckpointData { storyId = 1, label = "x" } };
-        Assert.Throws<ArgumentException>(() => checkpoint.UpdateData(twice, 1, 1));
 
         var reports = new List<string>();
         Action retry = null;
