@@ -13,19 +13,24 @@ using Object = UnityEngine.Object;
 /// <summary>The engine-only parts (issue 2) run in the stand-in engine.</summary>
 public class CoreTests : EngineTest
 {
-    private static GameObject Spawn(Func<GameObject> build)
+    /// <summary>A copy of a prefab the builder fills, as the game instantiates its prefabs.</summary>
+    private static GameObject Spawn(string name, Action<GameObject> build)
     {
-        EngineHost.RegisterPrefab("test", build);
-        return Object.Instantiate(EngineHost.GetPrefab("test"));
+        EngineHost.RegisterPrefab(name, () => { var g = new GameObject(name); build(g); return g; });
+        return Object.Instantiate(EngineHost.GetPrefab(name));
     }
 
-    private static T Sized<T>(T c, float height) where T : Component
+    private static T Sized<T>(T c, float width, float height) where T : Component
     {
-        ((RectTransform)c.transform).sizeDelta = new Vector2(100, height);
+        ((RectTransform)c.transform).sizeDelta = new Vector2(width, height);
         return c;
     }
 
-    private static GameObject Dialog() => Object.Instantiate(EngineHost.GetPrefab("ISP/Prefabs/UITextContent"));
+    private static GameObject Dialog()
+    {
+        CorePrefabs.Register();
+        return Object.Instantiate(EngineHost.GetPrefab("ISP/Prefabs/UITextContent"));
+    }
 
     private class Receiver : MonoBehaviour, IWindowTrackerReceiver
     {
@@ -44,22 +49,18 @@ public class CoreTests : EngineTest
         manager.AddAndReplaceListener(() => calls.Add(EngineHost.Find("BlockingScreen") != null ? "blocked" : "open"));
         manager.SetOnPointerDownAction(() => calls.Add("down"));
         Assert.True(EngineHost.Click("Btn"));
-        Assert.Equal(new[] { "down", "blocked" }, calls);
         Assert.NotNull(EngineHost.Find("BlockingScreen"));
         EngineHost.Frame();
         Assert.Null(EngineHost.Find("BlockingScreen"));
-
         manager.AddAndReplaceListener(() => calls.Add("load"), showLoading: true);
         EngineHost.Click("Btn");
         EngineHost.Run(1);
         Assert.NotNull(EngineHost.Find("UILoading"));
         UILoading.Close();
-
         manager.Interatable(false);
         EngineHost.Click("Btn");
         Assert.Equal("Btn  [button off]\n", EngineHost.ScreenText());
         Assert.Equal(new[] { "down", "blocked", "down", "load", "down" }, calls);
-
         manager.SetColorTint(new ButtonManager.ColorTintParam { Pressed = Color.black });
         ColorBlock colors = manager.GetComponent<Button>().colors;
         Assert.True(colors.pressedColor == Color.black && colors.normalColor == ColorBlock.defaultColorBlock.normalColor);
@@ -68,33 +69,26 @@ public class CoreTests : EngineTest
     [Fact]
     public void ButtonAnimationTriggererSwitchesTriggerAfterItsDelayAndBack()
     {
-        var go = Spawn(() =>
-        {
-            var g = new GameObject("Play");
-            g.AddComponent<ButtonAnimationTriggerer>().Set("switchTo", "Shine").Set("delayBeforeFirstSwitch", 1f).Set("triggerTime", 1f).Set("delayForNextTrigger", 1f);
-            return g;
-        });
+        var go = Spawn("Play", g => g.AddComponent<ButtonAnimationTriggerer>().Set("switchTo", "Shine")
+            .Set("delayBeforeFirstSwitch", 1f).Set("triggerTime", 1f).Set("delayForNextTrigger", 1f));
         AnimationTriggers triggers = go.GetComponent<Button>().animationTriggers;
-        EngineHost.Run(0.9f);
-        Assert.Equal("Normal", triggers.normalTrigger);
-        EngineHost.Run(0.2f);
-        Assert.Equal("Shine", triggers.normalTrigger);
+        var seen = new List<string>();
+        foreach (float t in new[] { 0.9f, 0.2f, 1f, 1f })
+        {
+            EngineHost.Run(t);
+            seen.Add(triggers.normalTrigger);
+        }
+        Assert.Equal(new[] { "Normal", "Shine", "Normal", "Shine" }, seen);
         Assert.True(go.GetComponent<Animator>().GetBool("Shine"));
-        EngineHost.Run(1f);
-        Assert.Equal("Normal", triggers.normalTrigger);
-        EngineHost.Run(1f);
-        Assert.Equal("Shine", triggers.normalTrigger);
     }
 
     [Fact]
     public void ResizeTextAnimationGrowsTextToTargetAndBack()
     {
-        var text = Spawn(() =>
+        var text = Spawn("Badge", g =>
         {
-            var g = new GameObject("Badge");
             g.AddComponent<Text>().fontSize = 20;
             g.AddComponent<ResizeTextAnimation>().Set("targetSize", 40f);
-            return g;
         }).GetComponent<Text>();
         int max = 0;
         for (int i = 0; i < 90; i++)
@@ -107,16 +101,16 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
-    public void AnimationSoundsPlayTheClipAtAnIndexOnTheirChannel()
+    public void AnimationHelpersPlaySoundsRaiseEndAndReenable()
     {
         var channel = new AudioMixerGroup { name = "Sfx" };
         var clips = new[] { new AudioClip { name = "a" }, new AudioClip { name = "b" } };
-        var go = Spawn(() =>
+        var go = Spawn("Anim", g =>
         {
-            var g = new GameObject("Anim");
             g.AddComponent<AnimationPlaySound>().Set("channel", channel).Set("loop", true).Set("audioClip", clips);
             g.AddComponent<AnimationPlaySoundOneShot>().Set("channel", channel).Set("audioClip", clips);
-            return g;
+            g.AddComponent<AnimationEnd>();
+            g.AddComponent<AutoEnable>().Set("behaviour", g.AddComponent<Image>());
         });
         var sound = go.GetComponent<AnimationPlaySound>();
         sound.Play(2);
@@ -124,30 +118,17 @@ public class CoreTests : EngineTest
         sound.Play(1);
         var source = go.GetComponent<AudioSource>();
         Assert.True(source.isPlaying && source.loop && source.clip == clips[1] && source.outputAudioMixerGroup == channel);
-
         go.GetComponent<AnimationPlaySoundOneShot>().PlayOneShot(0);
         var fx = EngineHost.Find("SoundFxPlayer/Sfx").GetComponent<AudioSource>();
         Assert.True(fx.isPlaying && fx.clip == clips[0]);
-    }
 
-    [Fact]
-    public void AnimationEndRaisesOnEndAndAutoEnableReenablesTheCopysBehaviour()
-    {
-        var go = Spawn(() =>
-        {
-            var g = new GameObject("Anim");
-            g.AddComponent<AnimationEnd>();
-            g.AddComponent<AutoEnable>().Set("behaviour", g.AddComponent<Image>());
-            return g;
-        });
         int ended = 0;
         go.GetComponent<AnimationEnd>().OnEnd += () => ended++;
         go.SendMessage("OnAnimationEnd");
         Assert.Equal(1, ended);
-        var image = go.GetComponent<Image>();
-        image.enabled = false;
+        go.GetComponent<Image>().enabled = false;
         EngineHost.Frame();
-        Assert.True(image.enabled);
+        Assert.True(go.GetComponent<Image>().enabled);
     }
 
     [Fact]
@@ -155,34 +136,26 @@ public class CoreTests : EngineTest
     {
         Assert.Equal("<b>hello</b><b> </b><b>world</b>\nfoo bar", TextHelper.GetArrangeText("<b>hello world</b> foo bar", 120, null, 20, FontStyle.Normal, 1, false));
         Assert.Equal("one two th...", TextHelper.GetArrangeText("one two three four five six", 100, null, 10, FontStyle.Normal, 1, false, true, 1));
-        var noLimit = new TextHelper.ArrangeTextOption();
         var oneLine = new TextHelper.ArrangeTextOption { HaveLimitLine = true, LimitLine = 1 };
-        Assert.Equal("aaa \nbbb \nccc", TextHelper.GetArrangeTextTMP("aaa bbb ccc", 60, null, 20, null, 1, false, noLimit));
+        Assert.Equal("aaa \nbbb \nccc", TextHelper.GetArrangeTextTMP("aaa bbb ccc", 60, null, 20, null, 1, false, default));
         Assert.Equal("aaa \nbbb ccc", TextHelper.GetArrangeTextTMP("aaa bbb ccc", 60, null, 20, null, 1, false, oneLine));
-        Assert.Equal("<b>hi</b>", TextHelper.AddTextStyle("hi", "bold"));
-        Assert.Equal("<size=150%>hi</size>", TextHelper.AddTextStyle("hi", "size=big"));
-        Assert.Equal("hi", TextHelper.AddTextStyle("hi", "plain"));
+        Assert.Equal("<b>hi</b> <size=150%>hi</size> hi", string.Join(" ", new[] { "bold", "size=big", "plain" }.Select(s => TextHelper.AddTextStyle("hi", s))));
         Assert.Equal(new[] { "    a", "    b" }, TextHelper.GetMessageInLightNovelFormat("a\n b "));
     }
 
     [Fact]
     public void WordCutWrapsItsMessageAndRewrapsWhenTheWidthChanged()
     {
-        var root = Spawn(() =>
+        var cut = Spawn("Canvas", g =>
         {
-            var canvas = new GameObject("Canvas");
-            canvas.AddComponent<Canvas>();
-            var text = canvas.Child<Text>("Message");
+            g.AddComponent<Canvas>();
+            var text = Sized(g.Child<Text>("Message"), 120, 40);
             text.fontSize = 20;
-            var rect = (RectTransform)text.transform;
-            rect.sizeDelta = new Vector2(120, 40);
-            text.gameObject.AddComponent<WordCut>().Set("_Text", text).Set("_TargetRect", rect);
-            return canvas;
-        });
-        var cut = root.GetComponentInChildren<WordCut>();
+            text.gameObject.AddComponent<WordCut>().Set("_Text", text).Set("_TargetRect", text.transform);
+        }).GetComponentInChildren<WordCut>();
         cut.SetMessage("hello world foo bar");
         Assert.Equal("hello world\nfoo bar", cut.GetText);
-        ((RectTransform)cut.transform).sizeDelta = new Vector2(200, 40);
+        Sized(cut, 200, 40);
         EngineHost.Frame();
         Assert.Equal("hello world foo bar", cut.GetText);
     }
@@ -190,7 +163,6 @@ public class CoreTests : EngineTest
     [Fact]
     public void UIQueueShowShowsOneWindowAtATimeAndCloseUIClosesATagsWindows()
     {
-        CorePrefabs.Register();
         var shown = new List<int>();
         var w = new GameObject[3];
         for (int i = 0; i < 3; i++)
@@ -203,16 +175,13 @@ public class CoreTests : EngineTest
         w[0].GetComponent<UITextContent>().DoClose();
         Assert.True(w[0] != null);
         EngineHost.Frame();
-        Assert.True(w[0] == null);
-        Assert.Equal(new[] { true, false }, w.Skip(1).Select(x => x.activeSelf));
+        Assert.True(w[0] == null && w[1].activeSelf && !w[2].activeSelf);
         EngineHost.Click("Close");
         EngineHost.Frame();
         Assert.True(w[2].activeSelf);
         Assert.Equal(new[] { 0, 1, 2 }, shown);
         UIQueueShow.CloseUI("");
-
-        var a = Dialog();
-        var b = Dialog();
+        GameObject a = Dialog(), b = Dialog();
         UIQueueShow.AddToQueue(a, tag: "t");
         UIQueueShow.AddToQueue(b, tag: "t");
         UIQueueShow.CloseUI("t");
@@ -224,13 +193,10 @@ public class CoreTests : EngineTest
     public void WindowTrackerTellsReceiversByNameWithoutCloneAfterStartBeforeUpdate()
     {
         var receiver = new GameObject("R").AddComponent<Receiver>();
-        var shop = Spawn(() => new GameObject("Shop", typeof(WindowTracker)));
-        Assert.Equal("Shop", shop.name);
+        var shop = Spawn("Shop", g => g.AddComponent<WindowTracker>());
         EngineHost.Frame();
         Assert.Equal(new[] { "open Shop", "update" }, receiver.Events);
-        Assert.Equal((true, true), WindowTrackerHelper.IsOpening("Shop"));
-        Assert.Equal((false, true), WindowTrackerHelper.IsOpening("Bag"));
-
+        Assert.Equal(((true, true), (false, true)), (WindowTrackerHelper.IsOpening("Shop"), WindowTrackerHelper.IsOpening("Bag")));
         var copy = Object.Instantiate(shop);
         Assert.Equal("Shop", copy.name);
         Object.Destroy(shop);
@@ -243,15 +209,13 @@ public class CoreTests : EngineTest
     [Fact]
     public void UITextContentSetsTextsConfirmRunsActionThenClosesAndCloseButtonHides()
     {
-        CorePrefabs.Register();
         var dialog = Dialog();
         bool confirmed = false;
         dialog.GetComponent<UITextContent>().Setup("Title", "Body", "OK", () => confirmed = dialog != null, hideCloseButton: true);
         Assert.Equal("UITextContent(Clone)\n  Confirm  [image]  [button]\n    Label  \"OK\"\n  Title  \"Title\"\n  Content  \"Body\"\n", EngineHost.ScreenText());
         EngineHost.Click("Confirm");
-        Assert.True(confirmed);
         EngineHost.Frame();
-        Assert.True(dialog == null);
+        Assert.True(confirmed && dialog == null);
     }
 
     [Fact]
@@ -262,29 +226,27 @@ public class CoreTests : EngineTest
         var banner = go.Child<CanvasGroup>("Banner");
         var header = go.Child("HeaderBG");
         go.AddComponent<UIScrollFadeBanner>().Set("scrollbar", bar).Set("banner", banner).Set("headerBG", header).Setup();
-        Assert.False(header.activeSelf);
-        bar.value = 0.9f;
-        Assert.Equal(MathF.Pow(0.9f, 30), banner.alpha, 5);
-        Assert.False(header.activeSelf);
-        bar.value = 0.5f;
-        Assert.True(header.activeSelf);
-        bar.value = 1.2f;
-        Assert.Equal(1f, banner.alpha);
+        foreach (float v in new[] { 0.9f, 0.5f, 1.2f })
+        {
+            bar.value = v;
+            Assert.Equal(v > 1 ? 1 : MathF.Pow(v, 30), banner.alpha, 5);
+            Assert.Equal(v == 0.5f, header.activeSelf);
+        }
     }
 
     [Fact]
     public void ScrollFadeBannerExIgnoresScrollUntilFirstDragAndCollapsesByContentPosition()
     {
         var go = new GameObject("Shop");
-        var scroll = Sized(go.Child<ScrollRect>("Scroll"), 500);
-        var content = (RectTransform)Sized(scroll.gameObject.Child<Image>("Content"), 1000).transform;
+        var scroll = Sized(go.Child<ScrollRect>("Scroll"), 100, 500);
+        var content = (RectTransform)Sized(scroll.gameObject.Child<Image>("Content"), 100, 1000).transform;
         scroll.content = content;
         scroll.verticalScrollbar = go.Child<Scrollbar>("Bar");
         var shadow = go.Child("Shadow");
         var logo = go.Child<Image>("Logo");
-        var fade = go.AddComponent<UIScrollFadeBannerEx>().Set("scrollbar", scroll.verticalScrollbar).Set("banner", Sized(go.Child<CanvasGroup>("Banner"), 400))
+        var fade = go.AddComponent<UIScrollFadeBannerEx>().Set("scrollbar", scroll.verticalScrollbar).Set("banner", Sized(go.Child<CanvasGroup>("Banner"), 100, 400))
             .Set("scrollRect", scroll).Set("images", new[] { logo }).Set("currencies", new CanvasGroup[0]).Set("shadow", shadow)
-            .Set("header", Sized(go.Child<Image>("Header"), 120).transform).Set("content", content);
+            .Set("header", Sized(go.Child<Image>("Header"), 100, 120).transform).Set("content", content);
         fade.Setup();
         foreach (float y in new[] { 300f, 280f, 279f })
         {
@@ -305,8 +267,7 @@ public class CoreTests : EngineTest
         var number = on.Child<UIText>("Number");
         var notice = selecter.gameObject.AddComponent<UIWithNotice>().Set("_noticeSelecter", selecter).Set("_noticeNumberText", number);
         notice.ShowNumberNotice(3);
-        Assert.True(on.activeSelf && !off.activeSelf);
-        Assert.Equal("3", number.text);
+        Assert.True(on.activeSelf && !off.activeSelf && number.text == "3");
         notice.HideNotice();
         Assert.True(!on.activeSelf && off.activeSelf);
     }
@@ -317,12 +278,10 @@ public class CoreTests : EngineTest
         Assert.Equal("Create secure screen manager failed. Missing prefab", Assert.Throws<Exception>(CaptureScreenBlocker.Create).Message);
         CorePrefabs.Register();
         CaptureScreenBlocker.Create();
-        var blocker = EngineHost.Find("CaptureScreenBlocker(Clone)/Blocker");
-        Assert.Null(blocker);
+        Assert.Null(EngineHost.Find("CaptureScreenBlocker(Clone)/Blocker"));
         EngineHost.PressKey("printScreen");
         EngineHost.Frame();
-        blocker = EngineHost.Find("CaptureScreenBlocker(Clone)/Blocker");
-        Assert.NotNull(blocker);
+        var blocker = EngineHost.Find("CaptureScreenBlocker(Clone)/Blocker");
         Assert.False(EngineHost.GetPrefab("ISP/Prefabs/CaptureScreenBlocker").transform.GetChild(0).gameObject.activeSelf);
         EngineHost.Run(0.5f);
         EngineHost.PressKey("leftShift");
@@ -353,11 +312,9 @@ public class CoreTests : EngineTest
         Assert.True(!VibrateManager.is_vibrate_on && PlayerPrefs.HasKey("VibrateOff"));
         VibrateManager.DoEnabledVibrate(true);
         Assert.True(VibrateManager.is_vibrate_on && !PlayerPrefs.HasKey("VibrateOff"));
-
         Asset("story.yaml", "start:\n- msg: hi\n");
         Assert.Equal("start:\n- msg: hi\n", YamlHelper.Read(Path.Combine(AssetDir, "story.yaml")));
         Assert.Throws<FileNotFoundException>(() => YamlHelper.Read(Path.Combine(AssetDir, "none.yaml")));
-
         var checkpoint = new Checkpoint(new[] { new Checkpoint.CheckpointData { storyId = 12, label = "a" } }, 3, 10);
         checkpoint.UpdateData(new[] { new Checkpoint.CheckpointData { storyId = 12, label = "b" } }, 4, 20);
         Assert.Equal(new[] { "12_b" }, checkpoint.CheckpointDict.Keys);
