@@ -20,7 +20,7 @@ public class RemoteIAP
     {
         _Iap = new IapCore(new IapCore.Param
         {
-            GameId =PluginInfo.GAMEINDYGameID,
+            GameId =PluginInfo.SELDERIOGameID,
             GooglePlayKey =IAPConfig.IAPGooglePlayKey,
             FBProductUrl =IAPConfig.IAPFBProductURL,
         });

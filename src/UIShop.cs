@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Pritaza.UIKit;
+using Dml.UIKit;
 
 public class UIShop : MonoBehaviour
 {
