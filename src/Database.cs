@@ -63,5 +63,11 @@ public class Database
             public int? saving;
             public int? oldPrice;
         }
+    /// Story languages; each name is the key of its flag image ("flag/NAME").
+    /// </summary>
+    public enum Language
+    {
+        th,
+        en
     }
 }

@@ -1,8 +1,23 @@
+using System;
+
 public class DialogBuilder
 {
     /// <summary>What the no-ads offer gives, as a plain text dialog.</summary>
     public void NewNoAdsNoticeDialog()
     {
         this.resourceLoader.LoadAndNewUI("NoAdsNoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ไม่มีโฆษณา", "ซื้อแพ็กเกจนี้แล้ว อ่านเรื่องได้โดยไม่มีโฆษณาคั่นตามจำนวนวันของแพ็กเกจ", "ตกลง"));
+    private readonly ResourceLoader resourceLoader;
+
+    public DialogBuilder(ResourceLoader resourceLoader)
+    {
+        this.resourceLoader = resourceLoader;
+    }
+
+    /// <summary>
+    /// An error the game can't go on from: the dialog has no close button, and its button runs retry.
+    /// </summary>
+    public void NewFetalErrorDialog(string message, Action retry)
+    {
+        resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
     }
 }

@@ -111,6 +111,9 @@ namespace UnityEngine
             t.sizeDelta = st.sizeDelta;
             t.anchoredPosition = st.anchoredPosition;
             t.localScale = st.localScale;
+            t.anchorMin = st.anchorMin;
+            t.anchorMax = st.anchorMax;
+            t.pivot = st.pivot;
             foreach (Component comp in source.components)
             {
                 if (comp is Transform) continue;
@@ -131,6 +134,7 @@ namespace UnityEngine
         {
             for (Type type = from.GetType(); type != null && type != typeof(Object); type = type.BaseType)
             {
+                if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) continue;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly && type.Assembly == typeof(Object).Assembly) continue;
@@ -153,7 +157,9 @@ namespace UnityEngine
                     for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map), i);
                     return na;
                 case Events.UnityEventBase e:
-                    return Activator.CreateInstance(e.GetType());
+                    var fresh = (Events.UnityEventBase)Activator.CreateInstance(e.GetType());
+                    foreach (var (target, method) in e.persistentCalls) fresh.persistentCalls.Add(((Object)Remap(target, map), method));
+                    return fresh;
                 case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
                     IList nl = (IList)Activator.CreateInstance(value.GetType());
                     foreach (object item in list) nl.Add(Remap(item, map));
