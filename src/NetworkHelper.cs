@@ -48,6 +48,12 @@ public static class NetworkHelper
         Send(new JsonObject { ["cmd"] = "request_check_user_no_ads", ["product_id"] = productId });
     }
 
+    /// <summary>Tells the server the shop's notices were seen, so it sends them up to date.</summary>
+    public static void SendUpdateShopNotification()
+    {
+        Send(new JsonObject { ["cmd"] = "update_shop_notification" });
+    }
+
     public static void SendPing()
     {
         Send(new JsonObject { ["cmd"] = "ping" });
