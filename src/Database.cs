@@ -63,6 +63,9 @@ public class Database
             public int? saving;
             public int? oldPrice;
         }
+    }
+
+    /// <summary>
     /// Story languages; each name is the key of its flag image ("flag/NAME").
     /// </summary>
     public enum Language

@@ -2,10 +2,6 @@ using System;
 
 public class DialogBuilder
 {
-    /// <summary>What the no-ads offer gives, as a plain text dialog.</summary>
-    public void NewNoAdsNoticeDialog()
-    {
-        this.resourceLoader.LoadAndNewUI("NoAdsNoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ไม่มีโฆษณา", "ซื้อแพ็กเกจนี้แล้ว อ่านเรื่องได้โดยไม่มีโฆษณาคั่นตามจำนวนวันของแพ็กเกจ", "ตกลง"));
     private readonly ResourceLoader resourceLoader;
 
     public DialogBuilder(ResourceLoader resourceLoader)
@@ -19,5 +15,11 @@ public class DialogBuilder
     public void NewFetalErrorDialog(string message, Action retry)
     {
         resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
+    }
+
+    /// <summary>What the no-ads offer gives, as a plain text dialog.</summary>
+    public void NewNoAdsNoticeDialog()
+    {
+        this.resourceLoader.LoadAndNewUI("NoAdsNoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ไม่มีโฆษณา", "ซื้อแพ็กเกจนี้แล้ว อ่านเรื่องได้โดยไม่มีโฆษณาคั่นตามจำนวนวันของแพ็กเกจ", "ตกลง"));
     }
 }

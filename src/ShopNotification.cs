@@ -25,4 +25,10 @@ public class ShopNotification
     {
         return this.data.TryGetValue(key, out var value) ? value : null;
     }
+
+    /// <summary>Reports to the server that the notices were seen.</summary>
+    public void SendUpdatePacket()
+    {
+        NetworkHelper.SendUpdateShopNotification();
+    }
 }
