@@ -15,6 +15,7 @@ public static class Program
         switch (args.Length > 0 ? args[0] : "")
         {
             case "story": return StoryMode.Run(args);
+            case "screen" when args.Length > 1 && args[1] == "shop": return ShopScreen.Run(args);
             default:
                 Host.Loop();
                 return 0;

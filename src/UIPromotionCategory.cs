@@ -47,7 +47,7 @@ public class UIPromotionCategory : MonoBehaviour
         this.resetTimer.OnTimeout.AddListener(() => this.setupParam.onResetTimeExpired?.Invoke());
         this.resetTimer.OnTimeEmpty.RemoveAllListeners();
         this.resetTimer.OnTimeEmpty.AddListener(() => this.resetTimerText.text = this.setupParam.emptyTimeMessage ?? "");
-        this.resetTimer.SetupTimer(CountdownTimerUI.TimerType.Short, resetTime, this.resetTimerText, null, "");
+        this.resetTimer.SetupTimer(CountdownTimerUI.TimerType.Short, resetTime, this.resetTimerText, "", "");
     }
 
     public struct SetupParam

@@ -559,9 +559,10 @@ public class UIShop : MonoBehaviour
             var scrollHeight = scrollRect.rect.height;
             var contentHeight = content.rect.height;
             // With the promotions shown, the category enum value is used directly as the child
-            // index. Without them the index is shifted down by two. For example, category value 5
-            // maps to child 5 with promotions and to child 3 without.
-            var nIndex = (int)shopCategory - (showingPromo ? 0 : 2);
+            // index. Without them the index is shifted down by two, and by one more without the
+            // no-ads offer. For example, category value 5 maps to child 5 with promotions and to
+            // child 3 without.
+            var nIndex = (int)shopCategory - (showingPromo ? 0 : 2) - (noAdsPromotionCategory ? 0 : 1);
             // The clamp keeps the index inside the existing children, so a category past the end
             // scrolls to the last child.
             nIndex = Math.Clamp(nIndex, 0, content.childCount - 1);
@@ -708,9 +709,9 @@ public class UIShop : MonoBehaviour
     {
         if (videoAdsBanner != null)
         {
-            // The text here is built from BonusMax minus BonusRemain, over BonusMax, while the
-            // notice follows BonusRemain.
-            videoAdsBanner.SetBonusRemainText((adsBonusParam.BonusMax - adsBonusParam.BonusRemain).ToString() + "/" + adsBonusParam.BonusMax);
+            // The text is BonusRemain over BonusMax, as Setup shows it, and the notice follows
+            // BonusRemain.
+            videoAdsBanner.SetBonusRemainText(adsBonusParam.BonusRemain.ToString() + "/" + adsBonusParam.BonusMax);
             if (adsBonusParam.BonusRemain > 0)
             {
                 videoAdsBanner.ShowNotice();

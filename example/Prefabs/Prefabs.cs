@@ -9,5 +9,6 @@ public static class Prefabs
         AssetPrefabs.Register();
         CorePrefabs.Register();
         NetPrefabs.Register();
+        ShopPrefabs.Register();
     }
 }
