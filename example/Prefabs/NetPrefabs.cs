@@ -12,9 +12,7 @@ public static class NetPrefabs
         {
             var dialog = new GameObject("ConnectingDialog");
             dialog.AddComponent<UIDialogBase>();
-            var spinner = new GameObject("Spinner");
-            spinner.transform.SetParent(dialog.transform, false);
-            spinner.AddComponent<Image>();
+            dialog.Child<Image>("Spinner");
             return dialog;
         });
     }
