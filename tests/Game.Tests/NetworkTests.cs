@@ -26,12 +26,12 @@ public abstract class ServerTest : EngineTest
     protected string[] Got(string cmd) =>
         printed.ToString().Split('\n').Where(l => l.StartsWith("server got: {\"cmd\":\"" + cmd + "\"")).ToArray();
 
-    /// <summary>Runs frames for that many seconds of real time, engine time keeping pace.</summary>
-    protected static void Live(double seconds)
+    /// <summary>Runs frames for that many seconds of real time (or until the condition holds), engine time keeping pace.</summary>
+    protected static void Live(double seconds, Func<bool> until = null)
     {
         var watch = Stopwatch.StartNew();
         double last = 0;
-        while (watch.Elapsed.TotalSeconds < seconds)
+        while (watch.Elapsed.TotalSeconds < seconds && until?.Invoke() != true)
         {
             Thread.Sleep(20);
             double now = watch.Elapsed.TotalSeconds;
@@ -66,9 +66,9 @@ public class PingPongTests : ServerTest
     {
         Live(3.5);
         Assert.Empty(Got("ping"));
-        Live(3);
+        Live(3, () => Got("ping").Length > 0);
         Assert.Single(Got("ping"));
-        Live(2.5);
+        Live(3);
         Assert.Single(Got("ping"));
         Assert.Equal(0, reconnects);
     }
