@@ -14,15 +14,8 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class ShopScreen
 {
-    public static readonly ProductData[] StoreProducts =
-    {
-        new ProductData { ProductId = "game.newbie.diamond1", Price = "฿129.00", PriceAmount = 129, CurrencyCode = "THB", Description = "เพชร 60" },
-        new ProductData { ProductId = "game.newbie.diamond2", Price = "฿35.00", PriceAmount = 35, CurrencyCode = "THB", Description = "เพชร 180" },
-        new ProductData { ProductId = "game.noads.noads30", Price = "฿149.00", PriceAmount = 149, CurrencyCode = "THB", Description = "30 วัน" },
-        new ProductData { ProductId = "game.noads.noads7", Price = "฿49.00", PriceAmount = 49, CurrencyCode = "THB", Description = "7 วัน" },
-        new ProductData { ProductId = "game.diamond.diamond100", Price = "฿35.00", PriceAmount = 35, CurrencyCode = "THB", Description = "เพชร 100" },
-        new ProductData { ProductId = "game.ticket.ticket10", Price = "฿29.00", PriceAmount = 29, CurrencyCode = "THB", Description = "ตั๋ว 10" },
-    };
+    public static readonly ProductData[] StoreProducts = new[] { ("game.newbie.diamond1", 129), ("game.newbie.diamond2", 35), ("game.noads.noads30", 149), ("game.noads.noads7", 49), ("game.diamond.diamond100", 35), ("game.ticket.ticket10", 29) }
+        .Select(p => new ProductData { ProductId = p.Item1, Price = "฿" + p.Item2 + ".00", PriceAmount = p.Item2, CurrencyCode = "THB" }).ToArray();
 
     public UIShop Shop { get; }
     public UIShop.Param Param;
