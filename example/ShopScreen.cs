@@ -20,7 +20,7 @@ public class ShopScreen
     public UIShop Shop { get; }
     public UIShop.Param Param;
     public GameState GameState { get; } = new GameState();
-    public int AdsToken = 12;
+    private int adsToken = 12;
     private int bonusRemain = 3;
     private Action<DateTime?> cooldownTimer;
 
@@ -51,7 +51,7 @@ public class ShopScreen
         Shop = UnityEngine.Object.Instantiate(EngineHost.GetPrefab("ISP/Prefabs/Shop")).GetComponent<UIShop>();
         Param = new UIShop.Param
         {
-            AdsToken = AdsToken.ToString(),
+            AdsToken = "12",
             Iap = iap,
             GameState = GameState,
             Database = database,
@@ -92,16 +92,16 @@ public class ShopScreen
     private void WatchVideoAds()
     {
         Debug.Log("video ad watched");
-        Shop.UpdateAdsToken((++AdsToken).ToString());
+        Shop.UpdateAdsToken(Param.AdsToken = (++adsToken).ToString());
         Shop.UpdateAdsBannerNoti(new UIShop.UpdateAdsBonusParam { BonusRemain = bonusRemain = Math.Max(0, bonusRemain - 1), BonusMax = 20 });
-        cooldownTimer?.Invoke(DateTime.Now.AddSeconds(30));
+        cooldownTimer?.Invoke(Param.VideoAdsCountdownTimer = DateTime.Now.AddSeconds(30));
     }
 
     private void Trade(int id)
     {
         var item = Shop.GetVideoAdsShopData(id);
-        if (item.Limit <= 0 || AdsToken < item.Price) return;
-        Shop.UpdateAdsToken((AdsToken -= item.Price).ToString());
+        if (item.Limit <= 0 || adsToken < item.Price) return;
+        Shop.UpdateAdsToken(Param.AdsToken = (adsToken -= item.Price).ToString());
         Shop.UpdateVideoAdsProductLimit(id, item.Limit - 1);
     }
 
