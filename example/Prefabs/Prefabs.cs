@@ -11,5 +11,6 @@ public static class Prefabs
         CorePrefabs.Register();
         NetPrefabs.Register();
         StartPrefabs.Register();
+        ShopPrefabs.Register();
     }
 }
