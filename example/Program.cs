@@ -16,11 +16,8 @@ public static class Program
         {
             case "screen" when args.Length > 1 && args[1] == "home": return HomeScreen.Run();
             case "story": return StoryMode.Run(args);
-            default: return StartMode.Run();
             case "screen" when args.Length > 1 && args[1] == "shop": return ShopScreen.Run(args);
-            default:
-                Host.Loop();
-                return 0;
+            default: return StartMode.Run();
         }
     }
 }

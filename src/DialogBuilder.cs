@@ -18,6 +18,12 @@ public class DialogBuilder
         resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
     }
 
+    /// <summary>What the no-ads offer gives, as a plain text dialog.</summary>
+    public void NewNoAdsNoticeDialog()
+    {
+        this.resourceLoader.LoadAndNewUI("NoAdsNoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ไม่มีโฆษณา", "ซื้อแพ็กเกจนี้แล้ว อ่านเรื่องได้โดยไม่มีโฆษณาคั่นตามจำนวนวันของแพ็กเกจ", "ตกลง"));
+    }
+
     /// <summary>
     /// The privacy policy the player agrees to at login.
     /// </summary>
@@ -37,9 +43,5 @@ public class DialogBuilder
     public void NewQuitGameDialog()
     {
         resourceLoader.LoadAndNewUI("NoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ออกจากเกม", "ต้องการออกจากเกมหรือไม่", "ออก", Application.Quit));
-    /// <summary>What the no-ads offer gives, as a plain text dialog.</summary>
-    public void NewNoAdsNoticeDialog()
-    {
-        this.resourceLoader.LoadAndNewUI("NoAdsNoticeDialog", ui => ui.GetComponent<UITextContent>().Setup("ไม่มีโฆษณา", "ซื้อแพ็กเกจนี้แล้ว อ่านเรื่องได้โดยไม่มีโฆษณาคั่นตามจำนวนวันของแพ็กเกจ", "ตกลง"));
     }
 }
