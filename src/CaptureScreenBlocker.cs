@@ -1,4 +1,3 @@
-using GoogleMobileAds.Api;
 using GoogleMobileAds.Common;
 using System;
 using System.Collections;
@@ -32,12 +31,14 @@ public class CaptureScreenBlocker : MonoBehaviour
     private void Awake()
     {
         AppStateEventNotifier.AppStateChanged += OnAppStateChange;
+        SetupRestrictKeyObserver();
     }
 
 
     private void OnDestroy()
     {
         AppStateEventNotifier.AppStateChanged -= OnAppStateChange;
+        CleanupRestrictKeyObserver();
         DisableSecureMode();
     }
 
