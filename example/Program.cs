@@ -16,6 +16,7 @@ public static class Program
         {
             case "screen" when args.Length > 1 && args[1] == "home": return HomeScreen.Run();
             case "story": return StoryMode.Run(args);
+            case "screen" when args.Length > 1 && args[1] == "rewards": return RewardsScreen.Run();
             default:
                 Host.Loop();
                 return 0;

@@ -2,6 +2,21 @@ using System;
 
 public class DialogBuilder
 {
+    private readonly ResourceLoader resourceLoader;
+
+    public DialogBuilder(ResourceLoader resourceLoader)
+    {
+        this.resourceLoader = resourceLoader;
+    }
+
+    /// <summary>
+    /// An error the game can't go on from: the dialog has no close button, and its button runs retry.
+    /// </summary>
+    public void NewFetalErrorDialog(string message, Action retry)
+    {
+        resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
+    }
+
     /// <summary>
     /// The reward dialog for rewardId; with addToQueue it waits its turn in UIQueueShow.
     /// </summary>
@@ -21,18 +36,5 @@ public class DialogBuilder
     {
         resourceLoader.LoadAndNewUI("DailyLoginInfoDialog", ui => ui.GetComponent<UITextContent>().Setup("ล็อกอินรายวัน",
             "เข้าเกมทุกวันเพื่อรับรางวัลประจำวัน รีเซ็ตทุกเที่ยงคืน", "ตกลง"));
-    private readonly ResourceLoader resourceLoader;
-
-    public DialogBuilder(ResourceLoader resourceLoader)
-    {
-        this.resourceLoader = resourceLoader;
-    }
-
-    /// <summary>
-    /// An error the game can't go on from: the dialog has no close button, and its button runs retry.
-    /// </summary>
-    public void NewFetalErrorDialog(string message, Action retry)
-    {
-        resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
     }
 }

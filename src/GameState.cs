@@ -63,4 +63,16 @@ public class GameState
     {
         onVideoAdsCooldownTimer -= callback;
     }
+
+    private ShopNotification shopNotification = new ShopNotification("{}");
+
+    public ShopNotification GetShopNotification()
+    {
+        return shopNotification;
+    }
+
+    public void SetShopNotification(ShopNotification shopNotification)
+    {
+        this.shopNotification = shopNotification;
+    }
 }

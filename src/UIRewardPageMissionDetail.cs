@@ -37,8 +37,8 @@ public class UIRewardPageMissionDetail : MonoBehaviour
             // Both timeout events call this handler, so the update request and the button reset
             // may run twice.
             NetworkHelper.SendUpdateMissionTimeProgress();
-            // This shows the claim text and listener but passes false, so the button stays hidden.
-            SetupButton(false, Claim, "รับรางวัล");
+            // The time is up, so an unclaimed mission can be claimed.
+            SetupButton(!param.isClaimed, Claim, "รับรางวัล");
         }
 
         if (descText)

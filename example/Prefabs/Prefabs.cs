@@ -10,5 +10,6 @@ public static class Prefabs
         AssetPrefabs.Register();
         CorePrefabs.Register();
         NetPrefabs.Register();
+        RewardPrefabs.Register();
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the maker's Dml.Ads library over an ad network, which is not rebuilt here. An ad is
-// loaded from the start: ready listeners hear Ready when they register. ShowRewardAds plays the ad at
-// once (open, earn, close), then the next ad is ready. While ShowError is set, a show fails with it.
+// loaded from the start: ready listeners hear the ready state when they register and when it changes.
+// ShowRewardAds plays the ad at once (open, earn, close), then the next ad is ready. A show fails while
+// no ad is ready or while ShowError is set.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -45,6 +46,17 @@ namespace Dml.Ads
         private readonly List<Action<AdsReady>> readyListeners = new List<Action<AdsReady>>();
         private AdsReady ready = AdsReady.Ready;
 
+        /// <summary>Whether an ad is loaded; setting it tells the ready listeners.</summary>
+        public AdsReady Ready
+        {
+            get => ready;
+            set
+            {
+                ready = value;
+                foreach (Action<AdsReady> listener in readyListeners.ToArray()) listener(value);
+            }
+        }
+
         /// <summary>While set, every show fails with this message.</summary>
         public string ShowError { get; set; }
 
@@ -68,17 +80,11 @@ namespace Dml.Ads
             }
 
             LastCustomData = customData;
-            SetReady(AdsReady.NotReady);
+            Ready = AdsReady.NotReady;
             callback.OnOpenAd?.Invoke();
             callback.OnEarnReward?.Invoke();
             callback.OnCloseAd?.Invoke();
-            SetReady(AdsReady.Ready);
-        }
-
-        private void SetReady(AdsReady value)
-        {
-            ready = value;
-            foreach (Action<AdsReady> listener in readyListeners.ToArray()) listener(value);
+            Ready = AdsReady.Ready;
         }
     }
 }
