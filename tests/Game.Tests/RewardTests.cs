@@ -107,7 +107,7 @@ public class RewardPageTests : ServerTest
             Category("weekly", M(7, 0, 5)));
 
         Assert.Equal(new[] { "T daily", "T weekly" }, EngineHost.FindAll("Title").Select(t => t.GetComponent<UITextTMP>().text));
-        Assert.StartsWith("เหลือเวลาอีก 00:59:5", Text("RemainTime"));
+        Assert.Equal("เหลือเวลาอีก 01:00:00", Text("RemainTime"));
         var rows = Rows();
         Assert.Equal(new[] { "m2", "m3", "m4", "m5", "m6", "m1" }, rows.Select(Desc));
         Assert.Equal("3/3", rows[0].transform.Find("Progress").GetComponent<Text>().text);
@@ -136,8 +136,8 @@ public class RewardPageTests : ServerTest
         EngineHost.Frame();
 
         var dialog = EngineHost.FindAll("RewardReceiveDialog(Clone)").Single();
-        Assert.Equal("ได้รับรางวัลจากภารกิจ", Text("Header"));
-        Assert.Equal("+ 20", Text("Amount"));
+        Assert.Equal("ได้รับรางวัลจากภารกิจ", Text("RewardReceiveDialog(Clone)/Header"));
+        Assert.Equal("+ 20", Text("RewardReceiveDialog(Clone)/Amount"));
         Assert.NotNull(EngineHost.Find("Icon/MissionReward"));
         EngineHost.Click("Close");
         EngineHost.Frame();
