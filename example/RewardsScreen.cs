@@ -46,7 +46,7 @@ public static class RewardsScreen
                 LoginCount = 2
             },
             MissionCategories = gameState.GetMissionContainer(),
-            ToShop = () => Debug.Log("to the shop"),
+            ToShop = () => ChangeSceneController.OpenShop(Database.ShopCategory.None),
             ToStory = () => Debug.Log("to a story")
         });
         Host.Loop((cmd, args) =>
