@@ -14,6 +14,7 @@ public static class Program
         EngineHost.EchoLogs = true;
         switch (args.Length > 0 ? args[0] : "")
         {
+            case "screen" when args.Length > 1 && args[1] == "reset": return ResetScreen.Run();
             case "story": return StoryMode.Run(args);
             default:
                 Host.Loop();

@@ -8,5 +8,6 @@ public static class Prefabs
     {
         CorePrefabs.Register();
         NetPrefabs.Register();
+        ResetPrefabs.Register();
     }
 }
