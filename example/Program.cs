@@ -15,6 +15,7 @@ public static class Program
         switch (args.Length > 0 ? args[0] : "")
         {
             case "screen" when args.Length > 1 && args[1] == "reset": return ResetScreen.Run();
+            case "screen" when args.Length > 1 && args[1] == "home": return HomeScreen.Run();
             case "story": return StoryMode.Run(args);
             default:
                 Host.Loop();

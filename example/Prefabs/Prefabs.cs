@@ -6,6 +6,8 @@ public static class Prefabs
 {
     public static void RegisterAll()
     {
+        HomePrefabs.Register();
+        AssetPrefabs.Register();
         CorePrefabs.Register();
         NetPrefabs.Register();
         ResetPrefabs.Register();
