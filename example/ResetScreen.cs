@@ -32,6 +32,8 @@ public static class ResetScreen
             onSavedSlotClick = (id, label) => Console.WriteLine("saved slot: story " + id + " label " + label),
             onSeeAll = () => Console.WriteLine("see all checkpoints"),
         });
+        // The dialog's prefab loads in a later frame.
+        EngineHost.Run(0.1f);
         Host.Loop();
         return 0;
     }

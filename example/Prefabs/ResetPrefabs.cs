@@ -47,9 +47,9 @@ public static class ResetPrefabs
         EngineHost.RegisterPrefab("ISP/Prefabs/ConfirmPurchaseWithCurrencyDialog", () =>
         {
             var root = Dialog("ConfirmPurchaseWithCurrencyDialog", out UIConfirmPurchaseWithCurrency view);
+            view.Set("title", root.Label("Title")).Set("message", root.Label("Message"));
             var confirm = Btn(root, "Confirm");
-            view.Set("title", root.Label("Title")).Set("message", root.Label("Message"))
-                .Set("confirmButton", confirm).Set("confirmText", confirm.gameObject.Label("Label"))
+            view.Set("confirmButton", confirm).Set("confirmText", confirm.gameObject.Label("Label"))
                 .Set("currencySelecter", Currency(confirm.gameObject)).Set("cancelButton", Btn(root, "Cancel"));
             return root;
         });
