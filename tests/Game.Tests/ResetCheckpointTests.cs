@@ -1,6 +1,6 @@
 using System;
-using System.Linq;
 using System.Collections.Generic;
+using System.Linq;
 using Dml.AddressableAssets;
 using TMPro;
 using UnityEngine;
@@ -63,7 +63,8 @@ public class ResetStoryTests : ServerTest
         ResetKit.Click("Checkpoint2");
         Assert.Equal("ต้องการเข้าจุดเช็กพอยต์\nบทที่ 3 ริมแม่น้ำ\nหรือไม่", ResetKit.Said("ConfirmPurchaseWithCurrencyDialog(Clone)/Message"));
         Assert.Equal("เข้าเลย 10", ResetKit.Said("Confirm/Label"));
-        Assert.Equal(new[] { "Ticket" }, EngineHost.FindAll("Confirm/Currency/Ticket").Concat(EngineHost.FindAll("Confirm/Currency/Diamond")).Select(g => g.name));
+        Assert.NotNull(EngineHost.Find("Confirm/Currency/Ticket"));
+        Assert.Null(EngineHost.Find("Confirm/Currency/Diamond"));
 
         ResetKit.Click("Confirm");
         WaitFor(() => Got("reset_story_to_checkpoint").Length == 1);
@@ -145,7 +146,8 @@ public class CheckpointCategoryTests : EngineTest
         category.Setup(Param(enableEmpty: false));
         Assert.Equal(new[] { "SavedSlot1", "SavedSlot2", "EmptySlot(Clone)", "EmptySlot(Clone)", "AddSlot(Clone)" }, Slots());
         Assert.Equal("บทที่ 3 ริมแม่น้ำ 2 riverside", $"{ResetKit.Said("SavedSlot2/Title")} {ResetKit.Said("SavedSlot2/Index")} {ResetKit.Image("SavedSlot2/Image")}");
-        Assert.Equal(new[] { "Save" }, EngineHost.FindAll("SavedSlot2/Mode/Enter").Concat(EngineHost.FindAll("SavedSlot2/Mode/Save")).Select(g => g.name));
+        Assert.NotNull(EngineHost.Find("SavedSlot2/Mode/Save"));
+        Assert.Null(EngineHost.Find("SavedSlot2/Mode/Enter"));
         Assert.Equal("50", ResetKit.Said("AddSlot(Clone)/Price"));
         Assert.NotNull(EngineHost.Find("AddSlot(Clone)/Currency/Diamond"));
         Assert.Null(EngineHost.Find("AddSlot(Clone)/Currency/Ticket"));
