@@ -42,5 +42,19 @@ public class DialogBuilder
     {
         resourceLoader.LoadAndNewUI("DailyLoginInfoDialog", ui => ui.GetComponent<UITextContent>().Setup("ล็อกอินรายวัน",
             "เข้าเกมทุกวันเพื่อรับรางวัลประจำวัน รีเซ็ตทุกเที่ยงคืน", "ตกลง"));
+    /// <summary>
+    /// The checkpoint dialog, one entry per param.checkpointParam.
+    /// </summary>
+    public void NewResetCheckpointDialog(UIResetCheckpoint.Param param)
+    {
+        resourceLoader.LoadAndNewUI("ResetCheckpointDialog", ui => ui.GetComponent<UIResetCheckpoint>().Setup(param));
+    }
+
+    /// <summary>
+    /// Asks to confirm a purchase in currency; onConfirm or onCancel runs as the player answers.
+    /// </summary>
+    public void NewConfirmPurchaseWithCurrencyDialog(string title, string message, Action onConfirm, Action onCancel, string confirmText, GameType.CurrencyType currency)
+    {
+        resourceLoader.LoadAndNewUI("ConfirmPurchaseWithCurrencyDialog", ui => ui.GetComponent<UIConfirmPurchaseWithCurrency>().Setup(title, message, onConfirm, onCancel, confirmText, currency));
     }
 }

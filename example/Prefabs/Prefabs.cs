@@ -12,5 +12,6 @@ public static class Prefabs
         NetPrefabs.Register();
         RewardPrefabs.Register();
         ShopPrefabs.Register();
+        ResetPrefabs.Register();
     }
 }
