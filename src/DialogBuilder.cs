@@ -42,6 +42,8 @@ public class DialogBuilder
     {
         resourceLoader.LoadAndNewUI("DailyLoginInfoDialog", ui => ui.GetComponent<UITextContent>().Setup("ล็อกอินรายวัน",
             "เข้าเกมทุกวันเพื่อรับรางวัลประจำวัน รีเซ็ตทุกเที่ยงคืน", "ตกลง"));
+    }
+
     /// <summary>
     /// The checkpoint dialog, one entry per param.checkpointParam.
     /// </summary>
