@@ -25,6 +25,43 @@ public class DialogBuilder
     }
 
     /// <summary>
+    /// The reward dialog for rewardId; with addToQueue it waits its turn in UIQueueShow.
+    /// </summary>
+    public void NewRewardReceive(int rewardId, Action onClosed, UIRewardReceive.Config config)
+    {
+        resourceLoader.LoadAndNewUI("RewardReceiveDialog", ui =>
+        {
+            ui.GetComponent<UIRewardReceive>().Setup(rewardId, onClosed, config);
+            if (config.addToQueue)
+            {
+                UIQueueShow.AddToQueue(ui);
+            }
+        });
+    }
+
+    public void NewDailyLoginInfo()
+    {
+        resourceLoader.LoadAndNewUI("DailyLoginInfoDialog", ui => ui.GetComponent<UITextContent>().Setup("ล็อกอินรายวัน",
+            "เข้าเกมทุกวันเพื่อรับรางวัลประจำวัน รีเซ็ตทุกเที่ยงคืน", "ตกลง"));
+    }
+
+    /// <summary>
+    /// The checkpoint dialog, one entry per param.checkpointParam.
+    /// </summary>
+    public void NewResetCheckpointDialog(UIResetCheckpoint.Param param)
+    {
+        resourceLoader.LoadAndNewUI("ResetCheckpointDialog", ui => ui.GetComponent<UIResetCheckpoint>().Setup(param));
+    }
+
+    /// <summary>
+    /// Asks to confirm a purchase in currency; onConfirm or onCancel runs as the player answers.
+    /// </summary>
+    public void NewConfirmPurchaseWithCurrencyDialog(string title, string message, Action onConfirm, Action onCancel, string confirmText, GameType.CurrencyType currency)
+    {
+        resourceLoader.LoadAndNewUI("ConfirmPurchaseWithCurrencyDialog", ui => ui.GetComponent<UIConfirmPurchaseWithCurrency>().Setup(title, message, onConfirm, onCancel, confirmText, currency));
+    }
+
+    /// <summary>
     /// The privacy policy the player agrees to at login.
     /// </summary>
     public void NewPolicyDialog()

@@ -10,7 +10,9 @@ public static class Prefabs
         AssetPrefabs.Register();
         CorePrefabs.Register();
         NetPrefabs.Register();
-        StartPrefabs.Register();
+        RewardPrefabs.Register();
         ShopPrefabs.Register();
+        ResetPrefabs.Register();
+        StartPrefabs.Register();
     }
 }
