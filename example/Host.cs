@@ -26,7 +26,7 @@ public static class Host
         PrintIfChanged();
         while (!EngineHost.QuitRequested)
         {
-            if (lines.TryTake(out string line, 16))
+            if (lines.TryTake(out string line))
             {
                 if (!Do(line.Trim(), extra)) break;
                 Step(0.25f);
@@ -40,10 +40,14 @@ public static class Host
         }
     }
 
-    /// <summary>Runs frames for that much game time, printing the screen when it changed.</summary>
+    /// <summary>Runs frames for that much time, at the pace of real time (the server answers in real time), printing the screen when it changed.</summary>
     public static void Step(float seconds)
     {
-        EngineHost.Run(seconds);
+        for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds * 60)) && !EngineHost.QuitRequested; i++)
+        {
+            EngineHost.Frame(1f / 60f);
+            Thread.Sleep(16);
+        }
         PrintIfChanged();
     }
 
