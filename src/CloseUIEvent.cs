@@ -12,7 +12,7 @@ public class CloseUIEvent : MonoBehaviour
         DoClose(null);
     }
 
-    public virtual void DoClose(Action onClosed)
+    public void DoClose(Action onClosed)
     {
         Destroy(gameObject);
         onClosed?.Invoke();

@@ -110,14 +110,6 @@ public class GameConnector : MonoBehaviour
         listeners[cmd] = current + onReply;
     }
 
-    public void Unlisten(string cmd, Action<JsonElement> onReply)
-    {
-        if (listeners.TryGetValue(cmd, out Action<JsonElement> current))
-        {
-            listeners[cmd] = current - onReply;
-        }
-    }
-
     /// <summary>
     /// Unix seconds of the last line received (or of the last reset).
     /// </summary>

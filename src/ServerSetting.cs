@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public static class ServerSetting
 {
-    public static string Host { get; set; } = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "localhost";
+    public static string Host { get; } = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "localhost";
 
     public static int Port { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int port) ? port : 7700;
 }
