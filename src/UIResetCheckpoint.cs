@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The checkpoint dialog: one entry per checkpoint, each with its title, image and cost; clicking an
