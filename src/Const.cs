@@ -2,6 +2,7 @@ public static class Const
 {
     public const string SHOP_VIDEO_ADS_NOTI_KEY = "video_ads";
     public const string SHOP_DAILY_LOGIN_NOTI_KEY = "daily_login";
+
     /// <summary>
     /// The rich-text tag of a chat style name: bold, italic, underline, strike, size; null for others.
     /// </summary>

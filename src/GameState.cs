@@ -41,23 +41,18 @@ public class GameState
         return this.noAdsTimer;
     }
 
-    public void SetNoAdsTimer(DateTime? value)
-    {
-        this.noAdsTimer = value;
-    }
-
     private readonly Wallet wallet = new Wallet();
 
     public Wallet GetWallet()
     {
-        return wallet;
+        return this.wallet;
     }
 
     private MissionCategory[] missionContainer;
 
     public MissionCategory[] GetMissionContainer()
     {
-        return missionContainer;
+        return this.missionContainer;
     }
 
     public void SetMissionContainer(MissionCategory[] missionContainer)
@@ -72,12 +67,20 @@ public class GameState
     /// </summary>
     public DailyLogin GetDailyLogin()
     {
-        return dailyLogin;
+        return this.dailyLogin;
     }
 
     public void SetDailyLogin(DailyLogin dailyLogin)
     {
         this.dailyLogin = dailyLogin;
+    }
+
+    /// <summary>
+    /// Forgets the daily login, so a new login waits for the server's.
+    /// </summary>
+    public void ClearDailyLogin()
+    {
+        this.dailyLogin = null;
     }
 
     private DateTime? videoAdsCooldownTimer;
@@ -88,30 +91,30 @@ public class GameState
     /// </summary>
     public DateTime? GetVideoAdsCooldownTimer()
     {
-        return videoAdsCooldownTimer;
+        return this.videoAdsCooldownTimer;
     }
 
     public void SetVideoAdsCooldownTimer(DateTime? timer)
     {
-        videoAdsCooldownTimer = timer;
-        onVideoAdsCooldownTimer?.Invoke(timer);
+        this.videoAdsCooldownTimer = timer;
+        this.onVideoAdsCooldownTimer?.Invoke(timer);
     }
 
     public void SubscribeVideoAdsCooldownTimer(Action<DateTime?> callback)
     {
-        onVideoAdsCooldownTimer += callback;
+        this.onVideoAdsCooldownTimer += callback;
     }
 
     public void UnsubscribeVideoAdsCooldownTimer(Action<DateTime?> callback)
     {
-        onVideoAdsCooldownTimer -= callback;
+        this.onVideoAdsCooldownTimer -= callback;
     }
 
     private ShopNotification shopNotification = new ShopNotification("{}");
 
     public ShopNotification GetShopNotification()
     {
-        return shopNotification;
+        return this.shopNotification;
     }
 
     public void SetShopNotification(ShopNotification shopNotification)
@@ -127,13 +130,5 @@ public class GameState
     public void ClearRecommendStory()
     {
         this.recommendStory = null;
-    }
-
-    /// <summary>
-    /// Forgets the daily login, so a new login waits for the server's.
-    /// </summary>
-    public void ClearDailyLogin()
-    {
-        this.dailyLogin = null;
     }
 }
