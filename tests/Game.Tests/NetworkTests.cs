@@ -77,7 +77,7 @@ public class PingPongTests : ServerTest
     public void SilentServerGetsAPingEverySecondThenOneReconnectAndNoMorePings()
     {
         server.Silent = true;
-        Live(11);
+        Live(12, () => reconnects > 0);
         int pings = Got("ping").Length;
         Assert.InRange(pings, 4, 6);
         Assert.Equal(1, reconnects);
