@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
@@ -52,20 +51,6 @@ public static class Host
         PrintIfChanged();
     }
 
-    /// <summary>Runs frames for that many seconds of real time, game time keeping pace (the server answers in real time).</summary>
-    private static void Wait(float seconds)
-    {
-        var watch = Stopwatch.StartNew();
-        double last = 0;
-        while (watch.Elapsed.TotalSeconds < seconds && !EngineHost.QuitRequested)
-        {
-            Thread.Sleep(16);
-            double now = watch.Elapsed.TotalSeconds;
-            Step((float)(now - last));
-            last = now;
-        }
-    }
-
     public static void PrintIfChanged()
     {
         string screen = EngineHost.ScreenText();
@@ -96,7 +81,7 @@ public static class Host
             case "key": EngineHost.PressKey(string.Join(" ", args)); break;
             case "back": EngineHost.PressKey("escape"); break;
             case "drag": if (args.Length < 3 || !EngineHost.Drag(string.Join(" ", args[..^2]), float.Parse(args[^2], CultureInfo.InvariantCulture), float.Parse(args[^1], CultureInfo.InvariantCulture))) Console.WriteLine("nothing to drag"); break;
-            case "wait": Wait(float.Parse(args[0], CultureInfo.InvariantCulture)); break;
+            case "wait": Step(float.Parse(args[0], CultureInfo.InvariantCulture)); break;
             case "screen": lastScreen = EngineHost.ScreenText(); Print(lastScreen); break;
             default:
                 if (extra == null || !extra(cmd, args)) Console.WriteLine("unknown command: " + cmd);
