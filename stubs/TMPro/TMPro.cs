@@ -19,8 +19,7 @@ namespace TMPro
         public float fontSize { get; set; } = 36;
         public TMP_FontAsset font { get; set; }
         public TMP_Style textStyle { get; set; }
-        public bool richText { get; set; } = true;
-        public float preferredWidth => TextMetrics.Width(text, fontSize, richText);
+        public float preferredWidth => TextMetrics.Width(text, fontSize);
         public float preferredHeight => TextMetrics.Height(text, fontSize);
 
         internal override string Describe() => TextMetrics.Quote(text);

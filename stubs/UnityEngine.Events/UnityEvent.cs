@@ -20,7 +20,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => listeners.Clear();
         public int GetListenerCount() => listeners.Count;
-        public int GetPersistentEventCount() => persistentCalls.Count;
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d)
         {

@@ -1,7 +1,6 @@
 // Stand-in for Unity's ResourceManager types (com.unity.addressables): operation handles that
 // complete over the engine's frames, and the scene / instantiation value types.
 using System;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
@@ -58,7 +57,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationHandle(ResourceOperation op) { this.op = op; }
 
         public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
-        public TObject Result => op?.result is TObject r ? r : default;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
@@ -70,10 +68,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
 namespace UnityEngine.ResourceManagement.ResourceProviders
 {
-    public struct SceneInstance
-    {
-        public Scene Scene { get; internal set; }
-    }
+    public struct SceneInstance { }
 
     public struct InstantiationParameters
     {

@@ -9,13 +9,9 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
     }
 
-    public class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
@@ -23,9 +19,8 @@ namespace UnityEngine.UI
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
-        public bool supportRichText { get; set; } = true;
         public bool resizeTextForBestFit { get; set; }
-        public float preferredWidth => TextMetrics.Width(text, fontSize, supportRichText);
+        public float preferredWidth => TextMetrics.Width(text, fontSize);
         public float preferredHeight => TextMetrics.Height(text, fontSize);
 
         internal override string Describe() => TextMetrics.Quote(text);
@@ -46,10 +41,10 @@ namespace UnityEngine.UI
     {
         private static readonly Regex Tag = new Regex("</?[A-Za-z][A-Za-z-]*(=[^<>]*)?>");
 
-        public static float Width(string text, float fontSize, bool richText)
+        public static float Width(string text, float fontSize)
         {
             if (string.IsNullOrEmpty(text)) return 0;
-            string plain = richText ? Tag.Replace(text, "") : text;
+            string plain = Tag.Replace(text, "");
             return plain.Split('\n').Max(line => line.Count(Visible)) * fontSize * 0.5f;
         }
 

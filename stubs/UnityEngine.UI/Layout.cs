@@ -20,9 +20,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public Scrollbar horizontalScrollbar { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         private RectTransform viewRect => viewport ? viewport : transform as RectTransform;
@@ -40,13 +38,10 @@ namespace UnityEngine.UI
             set { if (content && Hidden(1) > 0) content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1 - value) * Hidden(1)); }
         }
 
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-        }
+        public Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
 
-        public void StopMovement() => velocity = Vector2.zero;
+        /// <summary>No inertia runs in the stand-in: the content moves only with the pointer, so nothing is left moving.</summary>
+        public void StopMovement() { }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -68,7 +63,6 @@ namespace UnityEngine.UI
         {
             if (!content || content.anchoredPosition == prevPosition) return;
             prevPosition = content.anchoredPosition;
-            if (horizontalScrollbar) horizontalScrollbar.value = horizontalNormalizedPosition;
             if (verticalScrollbar) verticalScrollbar.value = verticalNormalizedPosition;
             onValueChanged.Invoke(normalizedPosition);
         }
@@ -76,13 +70,8 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1;
-        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
     }
 
     public static class LayoutRebuilder

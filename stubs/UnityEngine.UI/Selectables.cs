@@ -13,8 +13,6 @@ namespace UnityEngine.UI
         public Color pressedColor { get; set; }
         public Color selectedColor { get; set; }
         public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
@@ -23,8 +21,6 @@ namespace UnityEngine.UI
             pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
             selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
             disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f,
         };
     }
 
@@ -46,9 +42,8 @@ namespace UnityEngine.UI
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public AnimationTriggers animationTriggers { get; set; } = new AnimationTriggers();
-        public Graphic targetGraphic { get; set; }
 
-        /// <summary>Interactable, and no CanvasGroup above it (up to one that ignores its parents) turns interaction off.</summary>
+        /// <summary>Interactable, and no CanvasGroup above it turns interaction off.</summary>
         public virtual bool IsInteractable()
         {
             if (!interactable) return false;
@@ -57,7 +52,6 @@ namespace UnityEngine.UI
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 if (group == null || !group.enabled) continue;
                 if (!group.interactable) return false;
-                if (group.ignoreParentGroups) break;
             }
             return true;
         }

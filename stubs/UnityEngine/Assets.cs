@@ -5,18 +5,14 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public class Sprite : Object { }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class AudioClip : Object { }
     public class Font : Object { }
-    public class Material : Object { }
 
     public class TextAsset : Object
     {
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -30,7 +26,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         /// <summary>An operation that completes during a later frame, running whenDue first.</summary>
@@ -101,6 +96,5 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(() => Load(path, type));
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object asset) { }
     }
 }

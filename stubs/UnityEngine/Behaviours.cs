@@ -19,16 +19,14 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
-    /// <summary>No state machine runs: a trigger stays set until ResetTrigger, and GetBool reads it, as Unity does for trigger parameters.</summary>
+    /// <summary>No state machine runs: a set trigger stays set, and GetBool reads it, as Unity does for trigger parameters.</summary>
     public class Animator : Behaviour
     {
         private List<string> setTriggers = new List<string>();
 
         public void SetTrigger(string name) { if (!setTriggers.Contains(name)) setTriggers.Add(name); }
-        public void ResetTrigger(string name) => setTriggers.Remove(name);
         public bool GetBool(string name) => setTriggers.Contains(name);
     }
 
@@ -37,7 +35,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
 

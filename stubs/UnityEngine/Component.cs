@@ -16,11 +16,8 @@ namespace UnityEngine
         public override string name { get => gameObjectField?.name; set { if (gameObjectField != null) gameObjectField.name = value; } }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
@@ -83,24 +80,10 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            var co = new Coroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
-            coroutines.Add(co);
-            co.Step();
-            return co;
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null) return;
             routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.ToList()) if (co.routine == routine) co.Stop();
         }
 
         /// <summary>Stops the coroutines of the iterator method of that name, however they were started.</summary>
@@ -113,17 +96,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in coroutines.ToList()) co.Stop();
         }
-
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(InvokeLater(methodName, time));
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Lifecycle.Send(this, methodName);
-        }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>Sends the engine's messages (Awake, OnEnable, Start, Update ...) by name, as Unity does.</summary>
@@ -141,8 +113,6 @@ namespace UnityEngine
             }
             return cache[(type, message)] = m;
         }
-
-        public static bool Has(MonoBehaviour mb, string message) => Find(mb.GetType(), message) != null;
 
         public static void Send(MonoBehaviour mb, string message)
         {

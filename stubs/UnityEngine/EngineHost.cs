@@ -120,7 +120,6 @@ namespace UnityEngine
             string assetName = Path.GetFileName(key);
             if (type == typeof(TextAsset)) return new TextAsset(File.ReadAllText(file)) { name = assetName };
             if (type == typeof(Object) || type == typeof(Sprite)) return new Sprite { name = assetName };
-            if (type == typeof(Texture2D)) return new Texture2D { name = assetName };
             if (type == typeof(AudioClip)) return new AudioClip { name = assetName };
             if (type == typeof(Font)) return new Font { name = assetName };
             if (typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)

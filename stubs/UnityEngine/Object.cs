@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Instantiate(original, parent);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Instantiate(original, parent);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -48,8 +46,6 @@ namespace UnityEngine
         {
             if (obj) EngineHost.pendingDestroy.Add(obj);
         }
-
-        public static void Destroy(Object obj, float t) => Destroy(obj);
 
         public static void DestroyImmediate(Object obj)
         {
@@ -110,9 +106,6 @@ namespace UnityEngine
             var st = (RectTransform)source.transform;
             t.sizeDelta = st.sizeDelta;
             t.anchoredPosition = st.anchoredPosition;
-            t.localScale = st.localScale;
-            t.anchorMin = st.anchorMin;
-            t.anchorMax = st.anchorMax;
             t.pivot = st.pivot;
             foreach (Component comp in source.components)
             {

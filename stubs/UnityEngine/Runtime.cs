@@ -1,7 +1,5 @@
 // Stand-ins for Unity's static services: Time, Debug, PlayerPrefs (in memory), Screen, Application, Input.
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -9,23 +7,21 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
+        public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount => EngineHost.FrameCount;
 
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
+            realtimeSinceStartup += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
+            time = deltaTime = realtimeSinceStartup = unscaledDeltaTime = 0;
             timeScale = 1f;
         }
     }
@@ -33,12 +29,10 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Log("Log", message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => EngineHost.Log("Warning", message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(args.Length == 0 ? format : string.Format(format, args));
         public static void LogError(object message) => EngineHost.Log("Error", message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(args.Length == 0 ? format : string.Format(format, args));
-        public static void LogException(Exception exception) => EngineHost.Log("Exception", exception);
     }
 
     public static class PlayerPrefs
@@ -70,14 +64,12 @@ namespace UnityEngine
         public static Resolution currentResolution { get => current; set => current = value; }
         public static int width { get; private set; }
         public static int height { get; private set; }
-        public static bool fullScreen { get; set; }
         public static Rect safeArea => new Rect(0, 0, width, height);
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
 
         internal static void Reset()
@@ -85,7 +77,6 @@ namespace UnityEngine
             current = new Resolution { width = 1920, height = 1080 };
             width = 1080;
             height = 1920;
-            fullScreen = true;
         }
 
         static Screen() => Reset();
@@ -97,11 +88,8 @@ namespace UnityEngine
     {
         public static string version { get; set; } = "1.0.0";
         public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
-        public static bool isEditor => true;
-        public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath => System.IO.Path.GetTempPath();
         public static void Quit() => EngineHost.QuitRequested = true;
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public enum KeyCode { None, Escape, Return, Space, Backspace }
@@ -109,7 +97,5 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) => EngineHost.IsKeyDown(key.ToString().ToLowerInvariant());
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => GetKeyDown(key);
     }
 }

@@ -7,21 +7,9 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public bool isLoaded { get; internal set; }
-    }
-
     public static class SceneManager
     {
         private static readonly List<(string name, AsyncOperation op)> pending = new List<(string, AsyncOperation)>();
-        private static Scene active;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-        public static Scene GetActiveScene() => active;
-
         /// <summary>Loads the scene at the start of the next frame, as Unity does.</summary>
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName);
 
@@ -39,9 +27,7 @@ namespace UnityEngine.SceneManagement
             pending.RemoveAll(p => p.name == sceneName);
             foreach (GameObject root in EngineHost.roots.ToList())
                 if (!root.dontDestroyOnLoad && !root.isAsset) root.DestroyNow();
-            active = new Scene { name = sceneName, isLoaded = true };
             EngineHost.BuildScene(sceneName);
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
 
         internal static void RunPending()
@@ -52,8 +38,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             pending.Clear();
-            active = default;
-            sceneLoaded = null;
         }
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform root => parentField == null ? this : parentField.root;
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 position
         {
             get => parentField == null ? _localPosition : parentField.position + _localPosition;
@@ -33,16 +31,10 @@ namespace UnityEngine
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public Vector3 InverseTransformPoint(Vector3 point) => point - position;
-        public Vector3 TransformPoint(Vector3 point) => point + position;
         public Transform Find(string n)
         {
             foreach (Transform child in children) if (child.name == n) return child;
             return null;
-        }
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentField) if (t == other) return true;
-            return false;
         }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -81,12 +73,7 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; }
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size) =>
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        public enum Axis { Horizontal, Vertical }
     }
 }

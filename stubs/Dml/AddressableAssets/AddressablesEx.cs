@@ -98,7 +98,7 @@ namespace Dml.AddressableAssets
                 return;
             }
             AsyncOperation op = loadMode == LoadSceneMode.Single ? SceneManager.LoadSceneAsync(key) : new AsyncOperation(() => EngineHost.BuildScene(key));
-            op.completed += _ => callback?.Invoke(new LoadedAsset<SceneInstance>(key, new SceneInstance { Scene = new Scene { name = key, isLoaded = true } }, null, null));
+            op.completed += _ => callback?.Invoke(new LoadedAsset<SceneInstance>(key, new SceneInstance(), null, null));
         }
 
         public AsyncOperationHandle<long> GetDependenciesSize(string key) => GetDependenciesSize(new[] { key });

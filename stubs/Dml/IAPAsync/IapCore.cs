@@ -28,7 +28,6 @@ namespace Dml.IAPAsync
     {
         public string ProductId { get; set; }
         public uint UserId { get; set; }
-        public int ServerId { get; set; }
     }
 
     public class IapCore
@@ -36,7 +35,6 @@ namespace Dml.IAPAsync
         private static readonly List<ProductData> products = new List<ProductData>();
         private static (IapResultType Type, string Error)? nextAnswer;
         private uint userId;
-        private int serverId;
 
         public IapCore(Param param) { }
 
@@ -55,7 +53,6 @@ namespace Dml.IAPAsync
         public void SetGameUserIdAndServerId(uint userId, int serverId)
         {
             this.userId = userId;
-            this.serverId = serverId;
         }
 
         /// <summary>Answers the listed products' details; fails when any id is not on the list.</summary>
@@ -70,7 +67,7 @@ namespace Dml.IAPAsync
             (IapResultType Type, string Error) answer = nextAnswer ?? (IapResultType.Fail, "unpaid");
             nextAnswer = null;
             if (products.All(p => p.ProductId != productId)) answer = (IapResultType.Fail, "unknown product " + productId);
-            PurchaseData data = answer.Type == IapResultType.Success ? new PurchaseData { ProductId = productId, UserId = userId, ServerId = serverId } : null;
+            PurchaseData data = answer.Type == IapResultType.Success ? new PurchaseData { ProductId = productId, UserId = userId } : null;
             Later(() => onResult((answer.Type, answer.Error, data)));
         }
 
