@@ -73,7 +73,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy)
-                throw new InvalidOperationException($"Coroutine couldn't be started because the game object '{name}' is inactive!");
+            {
+                Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
+                return null;
+            }
             var co = new Coroutine(this, routine, null);
             coroutines.Add(co);
             co.Step();

@@ -42,6 +42,7 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private object waitingOn;
         private float resumeAt;
+        private int yieldFrame = -1;
         internal Phase phase = Phase.Frame;
         internal bool done;
 
@@ -74,6 +75,7 @@ namespace UnityEngine
         internal bool Ready(Phase now)
         {
             if (done || phase != now) return false;
+            if (now == Phase.Frame && yieldFrame == EngineHost.FrameCount) return false; // a yield made after this frame's FixedUpdate waits for the next frame
             switch (waitingOn)
             {
                 case WaitForSeconds _: return Time.time >= resumeAt;
@@ -84,7 +86,7 @@ namespace UnityEngine
             }
         }
 
-        internal void Step()
+        internal void Step(bool fromFixedUpdate = false)
         {
             while (!done)
             {
@@ -104,6 +106,7 @@ namespace UnityEngine
                 phase = y is WaitForEndOfFrame ? Phase.EndOfFrame : y is WaitForFixedUpdate ? Phase.FixedUpdate : Phase.Frame;
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 if (y is IEnumerator nested && y is not CustomYieldInstruction) { stack.Push(nested); waitingOn = null; continue; }
+                yieldFrame = fromFixedUpdate ? -1 : EngineHost.FrameCount;
                 return;
             }
         }

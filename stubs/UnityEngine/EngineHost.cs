@@ -218,7 +218,7 @@ namespace UnityEngine
         private static void Coroutines(MonoBehaviour mb, Coroutine.Phase phase)
         {
             foreach (Coroutine co in mb.coroutines.ToList())
-                if (co.Ready(phase) && !mb.destroyed) co.Step();
+                if (co.Ready(phase) && !mb.destroyed) co.Step(phase == Coroutine.Phase.FixedUpdate);
         }
 
         internal static void FlushDestroy()
