@@ -13,13 +13,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
@@ -39,13 +32,6 @@ namespace UnityEngine
         public override bool keepWaiting => predicate();
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum Phase { Frame, EndOfFrame, FixedUpdate }
@@ -56,6 +42,7 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private object waitingOn;
         private float resumeAt;
+        private int yieldFrame = -1;
         internal Phase phase = Phase.Frame;
         internal bool done;
 
@@ -88,6 +75,7 @@ namespace UnityEngine
         internal bool Ready(Phase now)
         {
             if (done || phase != now) return false;
+            if (now == Phase.Frame && yieldFrame == EngineHost.FrameCount) return false; // a yield made after this frame's FixedUpdate waits for the next frame
             switch (waitingOn)
             {
                 case WaitForSeconds _: return Time.time >= resumeAt;
@@ -98,7 +86,7 @@ namespace UnityEngine
             }
         }
 
-        internal void Step()
+        internal void Step(bool fromFixedUpdate = false)
         {
             while (!done)
             {
@@ -118,6 +106,7 @@ namespace UnityEngine
                 phase = y is WaitForEndOfFrame ? Phase.EndOfFrame : y is WaitForFixedUpdate ? Phase.FixedUpdate : Phase.Frame;
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 if (y is IEnumerator nested && y is not CustomYieldInstruction) { stack.Push(nested); waitingOn = null; continue; }
+                yieldFrame = fromFixedUpdate ? -1 : EngineHost.FrameCount;
                 return;
             }
         }
