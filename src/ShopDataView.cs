@@ -15,7 +15,7 @@ public class ShopDataView : MonoBehaviour
     private readonly List<UIProduct> products = new List<UIProduct>();
     private Dictionary<string, ProductData> details = new Dictionary<string, ProductData>();
     private BindDataModel<ShopData> model;
-    private GameObject productTemplate;
+    private UIProduct productTemplate;
     private RemoteIAP iap;
     private event Action<string, string> onBuyProduct;
     private event Action<bool> onUpdateIAPStatus;
@@ -23,7 +23,7 @@ public class ShopDataView : MonoBehaviour
     public void Setup(BindDataModel<ShopData> model, GameObject productTemplate, RemoteIAP iap, Action<string, string> onBuyProduct, Action<bool> onUpdateIAPStatus)
     {
         this.model = model;
-        this.productTemplate = productTemplate;
+        this.productTemplate = productTemplate.GetComponent<UIProduct>();
         this.iap = iap;
         this.onBuyProduct += onBuyProduct;
         this.onUpdateIAPStatus += onUpdateIAPStatus;
@@ -57,16 +57,9 @@ public class ShopDataView : MonoBehaviour
         {
             return;
         }
-        foreach (var product in this.products)
-        {
-            Destroy(product.gameObject);
-        }
-        this.products.Clear();
-        foreach (var item in items)
+        UIProduct.Rebuild(this.products, this.productTemplate, this.transform, items, (product, item) =>
         {
             this.details.TryGetValue(item.ProductId, out var detail);
-            var product = Instantiate(this.productTemplate, this.transform).GetComponent<UIProduct>();
-            product.gameObject.SetActive(true);
             product.Setup(new UIProduct.Param
             {
                 ProductId = item.ProductId,
@@ -77,8 +70,7 @@ public class ShopDataView : MonoBehaviour
                 Quantity = item.Quantity,
                 LoadProduct = item.LoadProduct
             }, () => this.onBuyProduct?.Invoke(item.Id, item.ProductId), item.IapStatus);
-            this.products.Add(product);
-        }
+        });
     }
 
     protected void OnDestroy()

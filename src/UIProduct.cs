@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +37,26 @@ public class UIProduct : MonoBehaviour
         });
         this.buyButton.onClick.RemoveAllListeners();
         this.buyButton.onClick.AddListener(() => onBuy?.Invoke());
+    }
+
+    /// <summary>
+    /// Destroys the views in shown and fills it anew: per item, in order, an active copy of the
+    /// template under parent, set up by setup.
+    /// </summary>
+    public static void Rebuild<T>(List<UIProduct> shown, UIProduct template, Transform parent, IEnumerable<T> items, Action<UIProduct, T> setup)
+    {
+        foreach (var product in shown)
+        {
+            Destroy(product.gameObject);
+        }
+        shown.Clear();
+        foreach (var item in items)
+        {
+            var product = Instantiate(template, parent);
+            product.gameObject.SetActive(true);
+            setup(product, item);
+            shown.Add(product);
+        }
     }
 
     /// <summary>A purchased product shows its mark and can't be bought again.</summary>

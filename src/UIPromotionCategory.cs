@@ -25,18 +25,8 @@ public class UIPromotionCategory : MonoBehaviour
     /// <summary>Shows these products in the given order, and the countdown to the reset time.</summary>
     public void UpdateData(DataParam data)
     {
-        foreach (var product in this.products)
-        {
-            Destroy(product.gameObject);
-        }
-        this.products.Clear();
-        foreach (var productParam in data.productParams)
-        {
-            var product = Instantiate(this.productTemplate, this.container);
-            product.gameObject.SetActive(true);
-            product.Setup(productParam, () => this.setupParam.onBuyProduct?.Invoke(productParam.Index, productParam.ProductId, productParam.ProductId, () => product.SetPurchased(true)));
-            this.products.Add(product);
-        }
+        UIProduct.Rebuild(this.products, this.productTemplate, this.container, data.productParams, (product, productParam) =>
+            product.Setup(productParam, () => this.setupParam.onBuyProduct?.Invoke(productParam.Index, productParam.ProductId, productParam.ProductId, () => product.SetPurchased(true))));
         this.UpdateTimer(data.resetTime);
     }
 

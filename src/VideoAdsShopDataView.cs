@@ -8,13 +8,13 @@ public class VideoAdsShopDataView : MonoBehaviour
 {
     private readonly List<UIProduct> products = new List<UIProduct>();
     private BindDataModel<VideoAdsShopData> model;
-    private GameObject template;
+    private UIProduct template;
     private Action<int> onTrade;
 
     public void Setup(BindDataModel<VideoAdsShopData> model, GameObject template, Action<int> onTrade)
     {
         this.model = model;
-        this.template = template;
+        this.template = template.GetComponent<UIProduct>();
         this.onTrade = onTrade;
         this.model.Bind(this.Redraw);
     }
@@ -25,15 +25,8 @@ public class VideoAdsShopDataView : MonoBehaviour
         {
             return;
         }
-        foreach (var product in this.products)
+        UIProduct.Rebuild(this.products, this.template, this.transform, items, (product, item) =>
         {
-            Destroy(product.gameObject);
-        }
-        this.products.Clear();
-        foreach (var item in items)
-        {
-            var product = Instantiate(this.template, this.transform).GetComponent<UIProduct>();
-            product.gameObject.SetActive(true);
             product.Setup(new UIProduct.Param
             {
                 Price = item.Price.ToString(),
@@ -42,8 +35,7 @@ public class VideoAdsShopDataView : MonoBehaviour
                 ShowDesc = true,
                 LoadProduct = item.LoadProduct
             }, () => this.onTrade?.Invoke(item.Id), item.Limit > 0);
-            this.products.Add(product);
-        }
+        });
     }
 
     protected void OnDestroy()
