@@ -1,15 +1,26 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// A dialog that the back key closes, until RemoveBackAction; DoClose takes it off the screen.
+/// A dialog that the back key closes (its action in AndroidBackButton's queue), until RemoveBackAction;
+/// DoClose takes it off the screen.
 /// </summary>
 public class UIDialogBase : MonoBehaviour
 {
-    private bool closeOnBack = true;
+    private Action removeBackAction;
+
+    private void Awake()
+    {
+        removeBackAction = AndroidBackButton.AddAction(new AndroidBackButton.BackAction()
+        {
+            Action = DoClose,
+            RemoveFromQueue = true
+        });
+    }
 
     public void RemoveBackAction()
     {
-        closeOnBack = false;
+        removeBackAction?.Invoke();
     }
 
     public void DoClose()
@@ -17,11 +28,8 @@ public class UIDialogBase : MonoBehaviour
         Destroy(gameObject);
     }
 
-    private void Update()
+    private void OnDestroy()
     {
-        if (closeOnBack && Input.GetKeyDown(KeyCode.Escape))
-        {
-            DoClose();
-        }
+        removeBackAction?.Invoke();
     }
 }
