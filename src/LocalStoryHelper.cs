@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using YamlDotNet.RepresentationModel;
 
@@ -18,15 +17,14 @@ public static class LocalStoryHelper
     /// </summary>
     public static void Load(string path)
     {
-        var yaml = new YamlStream();
-        yaml.Load(new StringReader(YamlHelper.Read(path)));
+        var root = RoomCommand.Decoder.Parse(YamlHelper.Read(path));
         story.Clear();
-        if (yaml.Documents.Count == 0)
+        if (root == null)
         {
             return;
         }
 
-        foreach (var entry in (YamlMappingNode)yaml.Documents[0].RootNode)
+        foreach (var entry in (YamlMappingNode)root)
         {
             story.Add((((YamlScalarNode)entry.Key).Value, RoomCommand.Decoder.NovelDecode(entry.Value, x => x)));
         }

@@ -98,7 +98,10 @@ namespace RoomCommand
             return own;
         }
 
-        static YamlNode Parse(string data)
+        /// <summary>
+        /// The first document's root; null for a text with none.
+        /// </summary>
+        internal static YamlNode Parse(string data)
         {
             var yaml = new YamlStream();
             yaml.Load(new StringReader(data ?? ""));
