@@ -66,7 +66,7 @@ public class GameConnector : MonoBehaviour
             string line;
             while ((line = reader.ReadLine()) != null)
             {
-                Interlocked.Exchange(ref lastRecvTime, DateTimeOffset.Now.ToUnixTimeSeconds());
+                ResetLastRecvTime();
                 received.Enqueue(line);
             }
         }
