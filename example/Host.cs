@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Threading;
+using GameServer;
 using UnityEngine;
 
 /// <summary>
@@ -12,6 +13,18 @@ using UnityEngine;
 public static class Host
 {
     private static string lastScreen;
+
+    /// <summary>
+    /// Starts the game server stand-in on a free loopback port, printing what it gets, and points the
+    /// setting at it; with connect, joins a connector to it too (what the game's start leaves in place).
+    /// </summary>
+    public static Server Serve(bool connect = true)
+    {
+        var server = new Server(0, Console.Out);
+        ServerSetting.Port = server.Port;
+        if (connect) new GameObject("Connector").AddComponent<GameConnector>().Connect(ServerSetting.Host, server.Port);
+        return server;
+    }
 
     public static void Loop(Func<string, string[], bool> extra = null)
     {

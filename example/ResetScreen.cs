@@ -14,8 +14,7 @@ public static class ResetScreen
     public static int Run()
     {
         Prefabs.RegisterAll();
-        using var server = new GameServer.Server(ServerSetting.Port, Console.Out);
-        new GameObject("GameConnector").AddComponent<GameConnector>().Connect(ServerSetting.Host, server.Port);
+        using var server = Host.Serve();
         var loader = new ResourceLoader(new Addressables(), null, new Database());
         var checkpoint = Sample(loader);
         OpenResetStory(loader, new DialogBuilder(loader), checkpoint.Data, () => Console.WriteLine("reset story " + StoryId));

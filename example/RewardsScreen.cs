@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GameServer;
 using UnityEngine;
 using static GameEntity;
 
@@ -15,8 +14,7 @@ public static class RewardsScreen
     public static int Run()
     {
         Prefabs.RegisterAll();
-        using var server = new Server(ServerSetting.Port, Console.Out);
-        new GameObject("Connector").AddComponent<GameConnector>().Connect(ServerSetting.Host, server.Port);
+        using var server = Host.Serve();
         var gameState = new GameState();
         var wallet = gameState.GetWallet();
         wallet.SetAdsToken(3);

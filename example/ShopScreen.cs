@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dml.AddressableAssets;
 using Dml.IAPAsync;
-using GameServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -27,9 +26,8 @@ public class ShopScreen
     public static int Run(string[] args)
     {
         Prefabs.RegisterAll();
-        using (var server = new Server(0, Console.Out))
+        using (Host.Serve())
         {
-            new GameObject("Connector").AddComponent<GameConnector>().Connect(ServerSetting.Host, server.Port);
             var screen = new ShopScreen();
             Host.Loop(screen.Command);
         }

@@ -1,5 +1,3 @@
-using System;
-using GameServer;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -11,8 +9,7 @@ public static class StartMode
     public static int Run()
     {
         Prefabs.RegisterAll();
-        using var server = new Server(0, Console.Out);
-        ServerSetting.Port = server.Port;
+        using var server = Host.Serve(connect: false);
         SceneManager.LoadScene("Logo");
         Host.Loop();
         return 0;
