@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dml.AddressableAssets;
 using Resource;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -233,8 +232,6 @@ public class AssetLoadingTests : EngineTest
         Assert.Equal("room", got[0].Asset.name);
         Assert.Null(got[1]);
     }
-
-    private static string TextOf(string name) => EngineHost.Find(name).GetComponent<Text>().text;
 
     [Fact]
     public void ServerInfoIsFoundOrMadeAndShowsServerChannelAndBundles()

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +26,14 @@ public abstract class EngineTest : IDisposable
         string path = Path.Combine(AssetDir, key + (Path.HasExtension(key) ? "" : ".txt"));
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
+    }
+
+    /// <summary>The text the object at path shows, from its Text or its TMP text.</summary>
+    protected static string TextOf(string path)
+    {
+        GameObject go = EngineHost.Find(path);
+        Text text = go.GetComponent<Text>();
+        return text != null ? text.text : go.GetComponent<TMP_Text>().text;
     }
 
     public virtual void Dispose()

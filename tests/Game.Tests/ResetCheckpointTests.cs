@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dml.AddressableAssets;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,12 +15,6 @@ static class ResetKit
         asset("Addressables/cg/riverside.png");
         ResetPrefabs.Register();
         return new ResourceLoader(new Addressables(), null, new Database());
-    }
-
-    public static string Said(string path)
-    {
-        GameObject go = EngineHost.Find(path);
-        return go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>().text;
     }
 
     public static string Image(string path) => EngineHost.Find(path).GetComponent<Image>().sprite?.name;
@@ -51,18 +44,18 @@ public class ResetStoryTests : ServerTest
     public void ACheckpointChosenAndConfirmedSendsTheResetToItsStoryAndLabel()
     {
         Open(ResetScreen.Sample(loader).Data);
-        Assert.Equal("เริ่มเรื่องใหม่", ResetKit.Said("ResetStoryDialog(Clone)/Title"));
-        Assert.Equal("ต้องการเริ่มอ่านเรื่องนี้ใหม่ตั้งแต่ต้นหรือไม่", ResetKit.Said("ResetStoryDialog(Clone)/Content"));
+        Assert.Equal("เริ่มเรื่องใหม่", TextOf("ResetStoryDialog(Clone)/Title"));
+        Assert.Equal("ต้องการเริ่มอ่านเรื่องนี้ใหม่ตั้งแต่ต้นหรือไม่", TextOf("ResetStoryDialog(Clone)/Content"));
         Assert.Null(EngineHost.Find("ResetStoryDialog(Clone)/Cancel"));
 
         ResetKit.Click("ResetStoryDialog(Clone)/Checkpoint");
         Assert.Null(EngineHost.Find("ResetStoryDialog(Clone)"));
         Assert.Equal(new[] { "บทที่ 2 ทางแยก 5 crossroads", "บทที่ 3 ริมแม่น้ำ 10 riverside" },
-            new[] { "Checkpoint1", "Checkpoint2" }.Select(e => $"{ResetKit.Said(e + "/Title")} {ResetKit.Said(e + "/Cost")} {ResetKit.Image(e + "/Image")}"));
+            new[] { "Checkpoint1", "Checkpoint2" }.Select(e => $"{TextOf(e + "/Title")} {TextOf(e + "/Cost")} {ResetKit.Image(e + "/Image")}"));
 
         ResetKit.Click("Checkpoint2");
-        Assert.Equal("ต้องการเข้าจุดเช็กพอยต์\nบทที่ 3 ริมแม่น้ำ\nหรือไม่", ResetKit.Said("ConfirmPurchaseWithCurrencyDialog(Clone)/Message"));
-        Assert.Equal("เข้าเลย 10", ResetKit.Said("Confirm/Label"));
+        Assert.Equal("ต้องการเข้าจุดเช็กพอยต์\nบทที่ 3 ริมแม่น้ำ\nหรือไม่", TextOf("ConfirmPurchaseWithCurrencyDialog(Clone)/Message"));
+        Assert.Equal("เข้าเลย 10", TextOf("Confirm/Label"));
         Assert.NotNull(EngineHost.Find("Confirm/Currency/Ticket"));
         Assert.Null(EngineHost.Find("Confirm/Currency/Diamond"));
 
@@ -145,10 +138,10 @@ public class CheckpointCategoryTests : EngineTest
     {
         category.Setup(Param(enableEmpty: false));
         Assert.Equal(new[] { "SavedSlot1", "SavedSlot2", "EmptySlot(Clone)", "EmptySlot(Clone)", "AddSlot(Clone)" }, Slots());
-        Assert.Equal("บทที่ 3 ริมแม่น้ำ 2 riverside", $"{ResetKit.Said("SavedSlot2/Title")} {ResetKit.Said("SavedSlot2/Index")} {ResetKit.Image("SavedSlot2/Image")}");
+        Assert.Equal("บทที่ 3 ริมแม่น้ำ 2 riverside", $"{TextOf("SavedSlot2/Title")} {TextOf("SavedSlot2/Index")} {ResetKit.Image("SavedSlot2/Image")}");
         Assert.NotNull(EngineHost.Find("SavedSlot2/Mode/Save"));
         Assert.Null(EngineHost.Find("SavedSlot2/Mode/Enter"));
-        Assert.Equal("50", ResetKit.Said("AddSlot(Clone)/Price"));
+        Assert.Equal("50", TextOf("AddSlot(Clone)/Price"));
         Assert.NotNull(EngineHost.Find("AddSlot(Clone)/Currency/Diamond"));
         Assert.Null(EngineHost.Find("AddSlot(Clone)/Currency/Ticket"));
 
@@ -166,7 +159,7 @@ public class CheckpointCategoryTests : EngineTest
         category.Setup(Param(seeAll: "see all 2"));
         category.UpdateData(new CheckpointCategory.UpdateParam { checkpointDatas = checkpoint.Data.Take(1).ToArray(), slotCount = 2, addSlotCost = 60 });
         Assert.Equal(new[] { "SavedSlot1", "EmptySlot(Clone)", "AddSlot(Clone)" }, Slots());
-        Assert.Equal("60", ResetKit.Said("AddSlot(Clone)/Price"));
+        Assert.Equal("60", TextOf("AddSlot(Clone)/Price"));
 
         foreach (var slot in new[] { "SeeAll", "SavedSlot1", "EmptySlot(Clone)", "AddSlot(Clone)" })
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -41,8 +40,6 @@ public class RewardPageTests : ServerTest
         Reward = new[] { new Mission.MissionReward { Id = 1, Quantity = id * 10 } }
     };
 
-    private static string Text(string path) => EngineHost.Find(path).GetComponent<Graphic>() switch { Text t => t.text, TMP_Text t => t.text, _ => null };
-
     private static GameObject[] Rows(int category = 0) =>
         EngineHost.FindAll("MissionCategory(Clone)").ElementAt(category).transform.Find("Missions").Cast<Transform>().Select(t => t.gameObject).ToArray();
 
@@ -61,10 +58,10 @@ public class RewardPageTests : ServerTest
         var rewards = Enumerable.Range(0, 7).Select(i => new Mission.MissionReward { Id = 0, Quantity = i }).ToArray();
         Page(new UIDailyLogin.Param { Rewards = rewards, LoginCount = 2 });
 
-        Assert.Equal("รีเซ็ตในอีก 2 ชม.", Text("DailyLogin/ResetTime"));
-        Assert.Equal("รีเซ็ตในอีก 2 ชม.", Text("Ads/ResetTime"));
-        Assert.Equal("4", Text("Token"));
-        Assert.Equal("0/20", Text("Bonus"));
+        Assert.Equal("รีเซ็ตในอีก 2 ชม.", TextOf("DailyLogin/ResetTime"));
+        Assert.Equal("รีเซ็ตในอีก 2 ชม.", TextOf("Ads/ResetTime"));
+        Assert.Equal("4", TextOf("Token"));
+        Assert.Equal("0/20", TextOf("Bonus"));
         Assert.NotNull(EngineHost.Find("Day2/Stamp"));
         Assert.Null(EngineHost.Find("Day3/Stamp"));
 
@@ -74,7 +71,7 @@ public class RewardPageTests : ServerTest
 
         EngineHost.Click("Help");
         EngineHost.Frame();
-        Assert.Equal("ล็อกอินรายวัน", Text("DailyLoginInfoDialog(Clone)/Title"));
+        Assert.Equal("ล็อกอินรายวัน", TextOf("DailyLoginInfoDialog(Clone)/Title"));
     }
 
     [Fact]
@@ -83,7 +80,7 @@ public class RewardPageTests : ServerTest
         gameState.SetShopNotification(new ShopNotification("{\"video_ads\":{\"remain\":3,\"max\":15}}"));
         Page(default);
         Assert.Null(EngineHost.Find("DailyLogin"));
-        Assert.Equal("3/15", Text("Bonus"));
+        Assert.Equal("3/15", TextOf("Bonus"));
     }
 
     [Fact]
@@ -93,7 +90,7 @@ public class RewardPageTests : ServerTest
         gameState.SetVideoAdsCooldownTimer(DateTime.Now.AddSeconds(2));
         EngineHost.Frame();
         Assert.Contains("WatchAds  [image]  [button off]\n      Blocker", EngineHost.ScreenText());
-        Assert.Equal("2 วินาที", Text("Cooldown"));
+        Assert.Equal("2 วินาที", TextOf("Cooldown"));
 
         EngineHost.Run(2.5f);
         Assert.Contains("WatchAds  [image]  [button]\n    ResetTime", EngineHost.ScreenText());
@@ -107,7 +104,7 @@ public class RewardPageTests : ServerTest
             Category("weekly", M(7, 0, 5)));
 
         Assert.Equal(new[] { "T daily", "T weekly" }, EngineHost.FindAll("Title").Select(t => t.GetComponent<UITextTMP>().text));
-        Assert.Equal("เหลือเวลาอีก 01:00:00", Text("RemainTime"));
+        Assert.Equal("เหลือเวลาอีก 01:00:00", TextOf("RemainTime"));
         var rows = Rows();
         Assert.Equal(new[] { "m2", "m3", "m4", "m5", "m6", "m1" }, rows.Select(Desc));
         Assert.Equal("3/3", rows[0].transform.Find("Progress").GetComponent<Text>().text);
@@ -136,13 +133,13 @@ public class RewardPageTests : ServerTest
         EngineHost.Frame();
 
         var dialog = EngineHost.FindAll("RewardReceiveDialog(Clone)").Single();
-        Assert.Equal("ได้รับรางวัลจากภารกิจ", Text("RewardReceiveDialog(Clone)/Header"));
-        Assert.Equal("+ 20", Text("RewardReceiveDialog(Clone)/Amount"));
+        Assert.Equal("ได้รับรางวัลจากภารกิจ", TextOf("RewardReceiveDialog(Clone)/Header"));
+        Assert.Equal("+ 20", TextOf("RewardReceiveDialog(Clone)/Amount"));
         Assert.NotNull(EngineHost.Find("Icon/MissionReward"));
         EngineHost.Click("Close");
         EngineHost.Frame();
         Assert.NotEqual(dialog, EngineHost.Find("RewardReceiveDialog(Clone)"));
-        Assert.Equal("+ 30", Text("RewardReceiveDialog(Clone)/Amount"));
+        Assert.Equal("+ 30", TextOf("RewardReceiveDialog(Clone)/Amount"));
     }
 
     [Fact]

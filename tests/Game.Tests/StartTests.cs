@@ -5,7 +5,6 @@ using System.Linq;
 using Dml.AddressableAssets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The game from its first scene, as the example joins it, with the server stand-in.</summary>
@@ -18,8 +17,6 @@ public abstract class StartTest : ServerTest
         Asset("Addressables/bgm/bgm-login");
         Asset("External/story/catalog");
     }
-
-    protected static string TextOf(string path) => EngineHost.Find(path).GetComponent<Text>().text;
 
     protected static void Click(string name)
     {
