@@ -18,7 +18,8 @@ public class AssetLoadingTests : EngineTest
         return got;
     }
 
-    private static RemoteAssetsLoader NewRemoteLoader()
+    /// <summary>A remote loader over the external catalog "story", once the catalog has loaded.</summary>
+    internal static RemoteAssetsLoader NewRemoteLoader()
     {
         var addressables = new Addressables();
         var external = new AddressableExHelper(addressables, "story");

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Dml.AddressableAssets;
-using Resource;
 using UnityEngine;
 using Xunit;
 
@@ -104,12 +102,7 @@ public class StoryPlayTests : EngineTest
     {
         Assets(new[] { "avatar/boy-face", "chat/default-me", "chat/heart", "sticker/wave", "bg/forest",
             "character/template", "character/girl01-smile", "cg/page1", "chat/bubble-decoration/star" });
-        var addressables = new Addressables();
-        var external = new AddressableExHelper(addressables, StoryMode.Catalog);
-        bool ready = false;
-        external.Initialize((status, retry) => ready = true);
-        EngineHost.RunUntil(() => ready);
-        var preloader = new RoomResourcePreloader(new RemoteAssetsLoader(external, addressables), AssetsConfig.Parse(File.ReadAllText(Path.Combine(AssetDir, "External/story/configs/story.txt"))), "boy");
+        var preloader = new RoomResourcePreloader(AssetLoadingTests.NewRemoteLoader(), AssetsConfig.Parse(File.ReadAllText(Path.Combine(AssetDir, "External/story/configs/story.txt"))), "boy");
         var events = new List<string>();
         preloader.OnLoading += () => events.Add("loading");
         preloader.OnLoaded += () => events.Add("loaded");
