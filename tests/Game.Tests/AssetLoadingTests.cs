@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dml.AddressableAssets;
 using Resource;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -19,7 +18,8 @@ public class AssetLoadingTests : EngineTest
         return got;
     }
 
-    private static RemoteAssetsLoader NewRemoteLoader()
+    /// <summary>A remote loader over the external catalog "story", once the catalog has loaded.</summary>
+    internal static RemoteAssetsLoader NewRemoteLoader()
     {
         var addressables = new Addressables();
         var external = new AddressableExHelper(addressables, "story");
@@ -233,8 +233,6 @@ public class AssetLoadingTests : EngineTest
         Assert.Equal("room", got[0].Asset.name);
         Assert.Null(got[1]);
     }
-
-    private static string TextOf(string name) => EngineHost.Find(name).GetComponent<Text>().text;
 
     [Fact]
     public void ServerInfoIsFoundOrMadeAndShowsServerChannelAndBundles()
