@@ -143,7 +143,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> AllSceneObjects()
         {
             var result = new List<GameObject>();
-            foreach (GameObject root in roots.ToList()) Walk(root, result);
+            foreach (GameObject root in roots) Walk(root, result);
             return result;
         }
 
@@ -151,7 +151,7 @@ namespace UnityEngine
         {
             if (!go.InScene) return;
             result.Add(go);
-            foreach (Transform child in go.transform.children.ToList()) Walk(child.gameObject, result);
+            foreach (Transform child in go.transform.children) Walk(child.gameObject, result);
         }
 
         /// <summary>Runs one frame of dt seconds (scaled by Time.timeScale).</summary>
@@ -210,14 +210,14 @@ namespace UnityEngine
             foreach (GameObject go in AllSceneObjects())
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (Component c in go.components.ToList())
+                foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && !mb.destroyed && !go.destroyed) act(mb);
             }
         }
 
         private static void Coroutines(MonoBehaviour mb, Coroutine.Phase phase)
         {
-            foreach (Coroutine co in mb.coroutines.ToList())
+            foreach (Coroutine co in mb.coroutines.ToArray())
                 if (co.Ready(phase) && !mb.destroyed) co.Step(phase == Coroutine.Phase.FixedUpdate);
         }
 
@@ -300,7 +300,7 @@ namespace UnityEngine
         public static string ScreenText()
         {
             var sb = new StringBuilder();
-            foreach (GameObject root in roots.ToList()) Print(root, 0, sb);
+            foreach (GameObject root in roots) Print(root, 0, sb);
             return sb.ToString();
         }
 
@@ -311,7 +311,7 @@ namespace UnityEngine
             sb.Append(new string(' ', depth * 2)).Append(go.name);
             foreach (string p in parts) sb.Append("  ").Append(p);
             sb.Append('\n');
-            foreach (Transform child in go.transform.children.ToList()) Print(child.gameObject, depth + 1, sb);
+            foreach (Transform child in go.transform.children) Print(child.gameObject, depth + 1, sb);
         }
 
         internal static void Log(string kind, object message)
