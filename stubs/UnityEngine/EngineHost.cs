@@ -90,15 +90,9 @@ namespace UnityEngine
             buildingAssets++;
             try { built = build(); }
             finally { buildingAssets--; }
-            MarkAsset(built);
+            roots.Remove(built);
+            Transform.MarkAsset(built, true);
             return prefabs[path] = built;
-        }
-
-        private static void MarkAsset(GameObject go)
-        {
-            go.isAsset = true;
-            roots.Remove(go);
-            foreach (Transform child in go.transform.children) MarkAsset(child.gameObject);
         }
 
         /// <summary>Loads the asset at key from a folder: a registered prefab, else a file "key.any-ext" (Sprite, AudioClip, Font, TextAsset by type; a GameObject file is an empty prefab); null when missing.</summary>

@@ -60,7 +60,7 @@ namespace UnityEngine
             else if (wasActive && !go.activeInHierarchy) go.OnHierarchyDeactivated();
         }
 
-        private static void MarkAsset(GameObject go, bool asset)
+        internal static void MarkAsset(GameObject go, bool asset)
         {
             go.isAsset = asset;
             foreach (Transform child in go.transform.children) MarkAsset(child.gameObject, asset);
