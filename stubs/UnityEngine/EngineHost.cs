@@ -113,9 +113,7 @@ namespace UnityEngine
             if (file == null) return null;
             string assetName = Path.GetFileName(key);
             if (type == typeof(TextAsset)) return new TextAsset(File.ReadAllText(file)) { name = assetName };
-            if (type == typeof(Object) || type == typeof(Sprite)) return new Sprite { name = assetName };
-            if (type == typeof(AudioClip)) return new AudioClip { name = assetName };
-            if (type == typeof(Font)) return new Font { name = assetName };
+            if (type == typeof(Object)) return new Sprite { name = assetName };
             if (typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var o = (Object)Activator.CreateInstance(type);
