@@ -78,7 +78,6 @@ namespace UnityEngine
                 return null;
             }
             var co = new Coroutine(this, routine, null);
-            coroutines.Add(co);
             co.Step();
             return co;
         }
@@ -124,7 +123,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(mb, null);
-                if (result is IEnumerator e && mb.gameObject.activeInHierarchy) { var co = new Coroutine(mb, e, message); mb.coroutines.Add(co); co.Step(); }
+                if (result is IEnumerator e && mb.gameObject.activeInHierarchy) new Coroutine(mb, e, message).Step();
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {

@@ -52,6 +52,7 @@ namespace UnityEngine
             this.routine = routine;
             this.startedName = startedName;
             stack.Push(routine);
+            owner.coroutines.Add(this);
         }
 
         internal string MethodName
