@@ -1,6 +1,5 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity) and its MiniJSON: there is no Facebook
 // account here, so login answers cancelled and graph calls answer an error; Json hands on to System.Text.Json.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;

@@ -1,6 +1,5 @@
 // Stand-in for TextMesh Pro (TMPro): text components measured by the same renderer stand-in as UI Text.
 using System;
-using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
