@@ -23,7 +23,7 @@ public static class RewardsScreen
         gameState.SetMissionContainer(new[] { SampleMissions() });
         var dialogBuilder = new DialogBuilder(new ResourceLoader());
         RewardAds.Setup(new Dml.Ads.RewardAds());
-        RewardAds.SetupRewardAdsPayload(1, Application.version, "buzzde", "guest");
+        RewardAds.SetupRewardAdsPayload(1, Application.version, PluginInfo.GameCodeName, "guest");
 
         var page = UnityEngine.Object.Instantiate(EngineHost.GetPrefab("ISP/Prefabs/RewardPage")).GetComponent<UIRewardPage>();
         page.Setup(new UIRewardPage.SetupParam

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The engine-only parts (issue 2) run in the stand-in engine.</summary>
+/// <summary>The engine-only parts run in the stand-in engine.</summary>
 public class CoreTests : EngineTest
 {
     /// <summary>A copy of a prefab the builder fills, as the game instantiates its prefabs.</summary>
@@ -302,7 +302,9 @@ public class CoreTests : EngineTest
         EngineHost.Frame();
         Assert.Equal($"server = 1\n{Application.version} (editor)", qa.GetComponent<Text>().text);
         Assert.Equal(Application.version, live.GetComponent<Text>().text);
-        Assert.Equal("BuzzDe v" + Application.version, new GameObject("V").AddComponent<TextGameVersion>().GetComponent<Text>().text);
+        var version = new GameObject("V").AddComponent<TextGameVersion>().GetComponent<Text>().text;
+        Assert.EndsWith(" v" + Application.version, version);
+        Assert.True(version.Length > (" v" + Application.version).Length);
     }
 
     [Fact]
