@@ -27,7 +27,7 @@ public class ButtonManager : MonoBehaviour, IPointerDownHandler {
         this.callback = callback;
         this.showLoading = showLoading;
         Button button = this.GetComponent<Button>();
-        this.buttonAction += this.ButtonAction;
+        this.buttonAction = this.ButtonAction;
         button.onClick.AddListener(this.buttonAction);
     }
 

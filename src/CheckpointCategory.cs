@@ -43,7 +43,7 @@ public class CheckpointCategory : MonoBehaviour {
 
     /// <summary>
     /// Saves the click handlers and display flags first, because CreateContent reads them. Repeated
-    /// calls replace the see-all listener instead of stacking it.
+    /// calls replace the see-all listener and the slots instead of stacking them.
     /// </summary>
     public void Setup(SetupParam param) {
         this.onAddClick = param.onAddClick;
@@ -59,6 +59,7 @@ public class CheckpointCategory : MonoBehaviour {
         if (this.seeAllBtn) {
             this.seeAllBtn.AddAndReplaceListener(param.onSeeAll);
         }
+        this.ClearContent();
         this.CreateContent(param.slotCount, param.addSlotCost, param.checkpointDatas);
     }
 

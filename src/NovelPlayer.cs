@@ -65,7 +65,8 @@ public class NovelPlayer
     }
 
     /// <summary>
-    /// Must run before Start. Each message is logged here as well as when it is dequeued by Run.
+    /// Must run before Start. Each message is logged here, but for the one the rebuilt scene shows,
+    /// which Run logs when it dequeues it.
     /// </summary>
     public void AddHistoryCommand(string data)
     {
@@ -78,11 +79,11 @@ public class NovelPlayer
         var commands = RoomCommand.Decoder.NovelDecode(data, message => function.ExcuteFunctionInMessageFunc(message)).ToList();
         foreach (var c in commands)
         {
-            AddLog(c);
             novelCommand.AssignCommand(c);
         }
 
         novelCommand.SetupCommand();
+        commands.Except(novelCommand.GetCommand()).ToList().ForEach(AddLog);
 
         // Raised before the preload call so that a preload completing synchronously still clears
         // it correctly.

@@ -40,27 +40,27 @@ public class RemoteAssetsLoader : AssetsLoader, IDisposable {
 
     /// <summary>
     /// One dictionary per AssetsType value, sized from the enum so adding an enum member grows the
-    /// arrays automatically.
+    /// arrays automatically. Entries are keyed by asset type and name.
     /// </summary>
-    private readonly Dictionary<string, object>[] cache =
-        new Dictionary<string, object>[Enum.GetValues(typeof(AssetsType)).Length];
+    private readonly Dictionary<(Type, string), object>[] cache =
+        new Dictionary<(Type, string), object>[Enum.GetValues(typeof(AssetsType)).Length];
 
     /// <summary>
     /// Callers waiting on a load that is still running, keyed by type and name. The entry is
     /// removed once every waiter has been called.
     /// </summary>
-    private readonly Dictionary<string, List<object>>[] loading =
-        new Dictionary<string, List<object>>[Enum.GetValues(typeof(AssetsType)).Length];
+    private readonly Dictionary<(Type, string), List<object>>[] loading =
+        new Dictionary<(Type, string), List<object>>[Enum.GetValues(typeof(AssetsType)).Length];
 
     public RemoteAssetsLoader(AddressableExHelper addressablesEx, Dml.AddressableAssets.Addressables addressables) {
         this.addressables = addressablesEx;
         this.fallback = new Fallback(addressables);
         for (var i = 0; i < this.cache.Length; i++) {
-            this.cache[i] = new Dictionary<string, object>();
+            this.cache[i] = new Dictionary<(Type, string), object>();
         }
 
         for (var i = 0; i < this.loading.Length; i++) {
-            this.loading[i] = new Dictionary<string, List<object>>();
+            this.loading[i] = new Dictionary<(Type, string), List<object>>();
         }
     }
 
@@ -113,9 +113,9 @@ public class RemoteAssetsLoader : AssetsLoader, IDisposable {
     }
 
     /// <summary>
-    /// LoadChatFrame, LoadChatFrameSprite and LoadChatBackground all use AssetsType.Chat, so they
-    /// share one cache and one waiting list per name. The stored object must match T, or the cache
-    /// check misses.
+    /// LoadChatFrame, LoadChatFrameSprite and LoadChatBackground all use AssetsType.Chat; the two
+    /// sprite loaders share one cache entry and one waiting list per name, the frame object has its
+    /// own.
     /// </summary>
     public void LoadChatFrame(string name, Action<GameObject> callback) {
         this.Load(AssetsType.Chat, name, callback, this.fallback.LoadChatFrame);
@@ -157,24 +157,22 @@ public class RemoteAssetsLoader : AssetsLoader, IDisposable {
     /// load. Every caller for the same name gets the same result, and a null callback is allowed.
     /// </summary>
     private void Load<T>(AssetsType type, string name, Action<T> callback, Action<string, Action<IAssetsCache<T>>> fallback = null) where T : UnityEngine.Object {
-        // The "is" check is needed because the cache holds objects. If another loader put a
-        // different T under the same name, this check fails and the code falls through to load
-        // again.
-        if (this.cache[(int)type].TryGetValue(name, out var obj) && obj is IAssetsCache<T> cache) {
+        // The "is" check is needed because the cache holds objects.
+        if (this.cache[(int)type].TryGetValue((typeof(T), name), out var obj) && obj is IAssetsCache<T> cache) {
             callback?.Invoke(cache.Asset);
             return;
         }
 
         // A second request while loading only adds its callback to the list. This prevents a
         // duplicate Addressables load and a duplicate cache Add, which would throw.
-        if (this.loading[(int)type].ContainsKey(name)) {
-            this.loading[(int)type][name].Add(callback);
+        if (this.loading[(int)type].ContainsKey((typeof(T), name))) {
+            this.loading[(int)type][(typeof(T), name)].Add(callback);
             return;
         }
 
         // The caller's own callback is the first waiter, and the completion step invokes it from
         // this list.
-        this.loading[(int)type].Add(name, new List<object> { callback });
+        this.loading[(int)type].Add((typeof(T), name), new List<object> { callback });
 
         this.addressables.LoadAsset<T>($"{AssetsTypePrefix[(int)type]}/{name}", result => { this.Callback(type, name, result, callback, fallback); });
     }
@@ -183,7 +181,7 @@ public class RemoteAssetsLoader : AssetsLoader, IDisposable {
         if (result.Asset != null) {
             // A successful load is cached before the waiters are notified. A failed load is not
             // cached, so the next request tries again.
-            this.cache[(int)type].Add(name, new AssetsCache<T>(result));
+            this.cache[(int)type].Add((typeof(T), name), new AssetsCache<T>(result));
             this.Callback(type, name, result.Asset);
         } else if (fallback == null) {
             this.Callback(type, name, default(T));
@@ -195,24 +193,21 @@ public class RemoteAssetsLoader : AssetsLoader, IDisposable {
     }
 
     /// <summary>
-    /// Sends the result to every waiter for this name and then clears the list. If nothing is
-    /// waiting, nothing happens.
+    /// Takes the list of waiters for this name off the loading table, then sends the result to
+    /// each, so a waiter may ask for the name again. If nothing is waiting, nothing happens.
     /// </summary>
     private void Callback<T>(AssetsType type, string name, T result) {
-        if (this.loading[(int)type].TryGetValue(name, out var list)) {
-            // Each waiter was stored as an object, and the cast to Action<T> assumes every waiter
-            // on this type and name used the same T.
+        if (this.loading[(int)type].Remove((typeof(T), name), out var list)) {
+            // Each waiter was stored as an object; the key's type makes every one an Action<T>.
             foreach (Action<T> action in list) {
                 action?.Invoke(result);
             }
-
-            this.loading[(int)type].Remove(name);
         }
     }
 
     private void FallbackCallback<T>(AssetsType type, string name, IAssetsCache<T> fallbackresult, Action<T> callback) where T : UnityEngine.Object {
         if (fallbackresult != null) {
-            this.cache[(int)type].Add(name, fallbackresult);
+            this.cache[(int)type].Add((typeof(T), name), fallbackresult);
             this.Callback(type, name, fallbackresult.Asset);
         } else {
             this.Callback(type, name, default(T));

@@ -57,6 +57,7 @@ public class ResizeTextAnimation : MonoBehaviour
 			yield return new WaitForFixedUpdate();
 		}
 
+		SetTextSize(targetSize);
 		yield return new WaitForFixedUpdate();
 		if (playBackwardAfterReachTargetSize)
 		{
@@ -71,6 +72,7 @@ public class ResizeTextAnimation : MonoBehaviour
                 
 				yield return new WaitForFixedUpdate();
 			}
+			SetTextSize(defaultSize);
 		}
 
 		if (loop)

@@ -258,8 +258,8 @@ public class ResourceLoader
     }
 
     /// <summary>
-    /// A blocking screen covers input until the prefab loads. If the load fails this throws and the
-    /// screen is never destroyed.
+    /// A blocking screen covers input until the prefab loads. If the load fails this throws; the
+    /// screen goes in either case, also when the callback throws.
     /// </summary>
     public void LoadAndNewUI(string name, Action<GameObject> callback, Transform parent = null)
     {
@@ -268,6 +268,7 @@ public class ResourceLoader
         {
             if (loaded == null)
             {
+                UnityEngine.Object.Destroy(blockingScreen);
                 throw new Exception("ui resource missing : " + name);
             }
             
@@ -275,8 +276,8 @@ public class ResourceLoader
             // The prefab asset is released when this instance is destroyed.
             ResourceAutoRelease.Attach(result, loaded);
 
-            callback?.Invoke(result);
             UnityEngine.Object.Destroy(blockingScreen);
+            callback?.Invoke(result);
         });
     }
 

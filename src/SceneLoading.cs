@@ -60,7 +60,7 @@ public class SceneLoading : MonoBehaviour, ISceneStateReceiver<SceneLoadingState
         // completes.
         Resources.UnloadUnusedAssets().completed += (result) =>
         {
-            if (!state.UseProgressBar)
+            if (state.LoadingTasks != null)
             {
                 if (fadeUp && sceneFadeUp != null)
                 {
@@ -151,10 +151,13 @@ public class SceneLoading : MonoBehaviour, ISceneStateReceiver<SceneLoadingState
             }
         };
 
-        _UIWaiting.Setup(() =>
+        if (state.UseProgressBar)
         {
-            return state.OperationHandle.PercentComplete;
-        });
+            _UIWaiting.Setup(() =>
+            {
+                return state.OperationHandle.PercentComplete;
+            });
+        }
     }
 
     public struct Param

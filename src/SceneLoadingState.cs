@@ -1,8 +1,8 @@
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 /// <summary>
-/// Holds either a task list or an operation handle; UseProgressBar chooses which one the loading
-/// scene uses.
+/// Holds either a task list or an operation handle; the loading scene runs the task list when there
+/// is one, else waits on the handle, showing its progress when UseProgressBar is set.
 /// </summary>
 public class SceneLoadingState : ISceneState
 {

@@ -169,7 +169,7 @@ public class TextHelper
     {
       var data = datas[i];
       string word = data.Word;
-      bool exceedLimitLine = hasLimitLine && line == limitLine;
+      bool exceedLimitLine = hasLimitLine && line >= limitLine;
       lineLen += data.Len;
       if (lineLen >= fix_width && !no_auto_enter && resultText.Length != 0)
       {
@@ -240,12 +240,10 @@ public class TextHelper
     GameObject tempObj = new GameObject();
     tempObj.AddComponent<Canvas>().scaleFactor = scaleFactor;
     var component = tempObj.AddComponent<TMPro.TextMeshProUGUI>();
-    // Space width is measured before font and size are set, so it reflects the component's default
-    // font, not the requested one.
-    float spaceWidth = GetSpaceWidth(component);
     component.font = font;
     component.fontSize = size;
     component.textStyle = style;
+    float spaceWidth = GetSpaceWidth(component);
 
     List<WordData> results = new List<WordData>();
     foreach (var character in characters)

@@ -30,7 +30,9 @@ public class UICategoryContent : MonoBehaviour
         if (scroll)
         {
             // Reports the content's anchored y rather than the normalized value, so callers get a
-            // pixel offset that does not change meaning when the content height changes.
+            // pixel offset that does not change meaning when the content height changes. A listener
+            // of an earlier Setup call is removed first.
+            scroll.onValueChanged.RemoveAllListeners();
             scroll.onValueChanged.AddListener(val =>
             {
                 if (rect && scroll.content)

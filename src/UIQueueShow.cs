@@ -71,13 +71,18 @@ public static class UIQueueShow
 			return;
 		}
 
-		// Chaining: the object ahead of uiObj in the queue, or the one on screen, gets a tracker
-		// that calls ShowNextUI when it closes.
+		// Chaining: every object but the last to show holds one tracker that calls ShowNextUI when
+		// it closes. uiObj sorted ahead of a waiting object takes one itself; at the end of the
+		// queue, the object ahead of it, or the one on screen, takes it.
 		UICloseTracker closeTracker = null;
-		//如果 queue 裡面有超過一個物件，使用倒數第二個物件來追蹤
-		if (_showQueue.Count > 1)
+		var arr = _showQueue.ToArray();
+		if (arr[arr.Length - 1].go != uiObj)
 		{
-			var arr = _showQueue.ToArray();
+			closeTracker = uiObj.AddComponent<UICloseTracker>();
+		}
+		//如果 queue 裡面有超過一個物件，使用倒數第二個物件來追蹤
+		else if (_showQueue.Count > 1)
+		{
 			if (arr[arr.Length - 2].go.gameObject != null)
 			{
 				closeTracker = arr[arr.Length - 2].go.gameObject.AddComponent<UICloseTracker>();
@@ -86,10 +91,6 @@ public static class UIQueueShow
 		else if (_current)
 		{
 			closeTracker = _current.AddComponent<UICloseTracker>();
-		}
-		else
-		{
-			closeTracker = uiObj.AddComponent<UICloseTracker>();
 		}
 		if (closeTracker != null)
 		{
@@ -104,9 +105,10 @@ public static class UIQueueShow
 	/// <param name="active">開關</param>
 	public static void SetActive(bool active)
 	{
-		// While inactive, adds only queue up; turning back on shows the next one.
+		// While inactive, adds only queue up; turning back on shows the next one unless one is
+		// already on screen.
 		_active = active;
-		if (active && _showQueue != null && _showQueue.Count > 0)
+		if (active && !_current && _showQueue != null && _showQueue.Count > 0)
 		{
 			ShowNextUI();
 		}
@@ -129,7 +131,7 @@ public static class UIQueueShow
 	}
 	private static void Sort()
 	{
-		_showQueue.ToList().Sort((b, a) => (b.priority - a.priority));
+		_showQueue = new Queue<(GameObject, int)>(_showQueue.OrderByDescending(x => x.priority));
 	}
 	/// <summary>
 	/// 透過 tag 關閉UI，需使用 CloseUIEvent

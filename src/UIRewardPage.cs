@@ -74,8 +74,10 @@ public class UIRewardPage : MonoBehaviour
             _dailyResetTimer.SetupTimer(CountdownTimerUI.TimerType.Mini, remainDateTime,
                 new List<Text> { _adsResetTimerText, _dailyLoginTimerText }, "", "รีเซ็ตในอีก");
             
-            // Listeners are added without removing earlier ones, so each Setup call adds another
-            // set.
+            // Listeners of an earlier Setup call are removed first.
+            _dailyResetTimer.OnTimeEmpty.RemoveAllListeners();
+            _dailyResetTimer.OnTimeout.RemoveAllListeners();
+            _dailyResetTimer.OnUpdateTime.RemoveAllListeners();
             _dailyResetTimer.OnTimeEmpty.AddListener(() =>
             {
                 _dailyLoginTimerText.gameObject.SetActive(false);

@@ -50,9 +50,11 @@ public class UIRewardPageMissionDetail : MonoBehaviour
         {
             if (param.isTimeProgress)
             {
-                // Each Setup call adds another CountdownTimerUI component. Calling Setup again on
-                // a time mission stacks timers on the same text.
-                CountdownTimerUI expiredTimer = progressText.gameObject.AddComponent<CountdownTimerUI>();
+                // Calling Setup again on a time mission resets the text's one timer and its
+                // listeners.
+                if (!progressText.TryGetComponent(out CountdownTimerUI expiredTimer)) expiredTimer = progressText.gameObject.AddComponent<CountdownTimerUI>();
+                expiredTimer.OnTimeout.RemoveAllListeners();
+                expiredTimer.OnTimeEmpty.RemoveAllListeners();
                 DateTime currentTime = DateTime.Now;
                 DateTime expiredTime = currentTime.AddMilliseconds(param.currentProgress);
                 expiredTimer.SetupTimer(CountdownTimerUI.TimerType.Short, expiredTime, progressText, "", "เหลือเวลาอีก");

@@ -59,7 +59,7 @@ public class UIShop : MonoBehaviour
         // Unsubscribe purchase callback
         foreach (var shopDataView in shopDataViews)
         {
-            shopDataView.UnsubscribeOnBuyProduct((id, productId) => BuyProduct(id, productId));
+            shopDataView.UnsubscribeOnBuyProduct(BuyShopProduct);
             shopDataView.UnsubscribeOnUpdateIAPStatus(UpdateIAPStatus);
         }
         shopDataViews.Clear();
@@ -261,6 +261,8 @@ public class UIShop : MonoBehaviour
                     // request detail
                     param.Iap.RequestOneProductDetail(package.productId, detail =>
                     {
+                        // No detail gives a placeholder, as for the newbie packages.
+                        detail ??= new() { Price = "N/A", PriceAmount = 0, ProductId = package.productId };
                         // A detail whose product id was not requested throws instead of being
                         // shown.
                         if (!productIndex.ContainsKey(detail.ProductId))
@@ -336,7 +338,7 @@ public class UIShop : MonoBehaviour
                 shopModels[shopModels.Count - 1],
                 productTemplate,
                 param.Iap,
-                (id, productId) => BuyProduct(id, productId),
+                BuyShopProduct,
                 UpdateIAPStatus
                 );
         }
@@ -602,6 +604,11 @@ public class UIShop : MonoBehaviour
         }
     }
 
+    private void BuyShopProduct(string id, string productId)
+    {
+        BuyProduct(id, productId);
+    }
+
     public void BuyProduct(string id, string productId, Action onSuccess = null)
     {
         param.OnBuyProduct?.Invoke(id, productId, onSuccess);
@@ -737,6 +744,8 @@ public class UIShop : MonoBehaviour
         {
             onSuccess?.Invoke();
 
+            // A status array shorter than the index grows to it, the new packages unbought.
+            if (index >= purchaseData.PurchaseStatuses.Length) Array.Resize(ref purchaseData.PurchaseStatuses, index + 1);
             var statuses = purchaseData.PurchaseStatuses;
             // This marks the package as purchased in the shared status array, then sends the full
             // list as Y/N strings. For example, [true, false] becomes ["Y", "N"].

@@ -53,7 +53,7 @@ namespace Valtanor
             {
                 // The receive time is reset before re-enabling so the time spent disabled is not
                 // counted as silence and does not set off an immediate reconnect.
-                _Connector.ResetLastRecvTime();
+                _Connector?.ResetLastRecvTime();
             }
 
             this._Enabled = v;

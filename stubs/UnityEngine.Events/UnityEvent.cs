@@ -23,8 +23,7 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d)
         {
-            int i = listeners.FindLastIndex(l => l.Equals(d));
-            if (i >= 0) listeners.RemoveAt(i);
+            listeners.RemoveAll(l => l.Equals(d));
         }
 
         /// <summary>Runs the persistent calls (a call whose target is gone is skipped); the runtime listeners run after.</summary>

@@ -64,6 +64,30 @@ public class AssetLoadingTests : EngineTest
     }
 
     [Fact]
+    public void AChatFrameAndAChatSpriteOfOneNameLoadApartAndAWaiterMayAskAgain()
+    {
+        Asset("External/story/chat/pink");
+        Asset("External/story/chat/blue");
+        var loader = NewRemoteLoader();
+
+        Assert.Equal("pink", Wait<GameObject>(cb => loader.LoadChatFrame("pink", cb)).name);
+        Assert.Equal("pink", Wait<Sprite>(cb => loader.LoadChatFrameSprite("pink", cb)).name);
+        GameObject frame = null;
+        Sprite background = null;
+        loader.LoadChatFrame("blue", a => frame = a);
+        loader.LoadChatBackground("blue", a => background = a);
+        Assert.True(EngineHost.RunUntil(() => frame != null && background != null));
+
+        int answers = 0;
+        void Ask(TextAsset config)
+        {
+            if (++answers < 2) loader.LoadConfigs("none", Ask);
+        }
+        loader.LoadConfigs("none", Ask);
+        Assert.True(EngineHost.RunUntil(() => answers == 2));
+    }
+
+    [Fact]
     public void MissingRemoteAssetsFallBackInTheirTypesOrder()
     {
         Asset("External/story/placeholder");

@@ -45,7 +45,8 @@ public class CoreTests : EngineTest
     {
         var manager = new GameObject("Btn").AddComponent<ButtonManager>();
         var calls = new List<string>();
-        manager.AddAndReplaceListener(() => calls.Add("first"));
+        manager.AddListener(() => calls.Add("first"));
+        manager.AddListener(() => calls.Add("first"));
         manager.AddAndReplaceListener(() => calls.Add(EngineHost.Find("BlockingScreen") != null ? "blocked" : "open"));
         manager.SetOnPointerDownAction(() => calls.Add("down"));
         Assert.True(EngineHost.Click("Btn"));
@@ -138,7 +139,7 @@ public class CoreTests : EngineTest
         Assert.Equal("one two th...", TextHelper.GetArrangeText("one two three four five six", 100, null, 10, FontStyle.Normal, 1, false, true, 1));
         var oneLine = new TextHelper.ArrangeTextOption { HaveLimitLine = true, LimitLine = 1 };
         Assert.Equal("aaa \nbbb \nccc", TextHelper.GetArrangeTextTMP("aaa bbb ccc", 60, null, 20, null, 1, false, default));
-        Assert.Equal("aaa \nbbb ccc", TextHelper.GetArrangeTextTMP("aaa bbb ccc", 60, null, 20, null, 1, false, oneLine));
+        Assert.Equal("aaa \nbbb ccc ddd", TextHelper.GetArrangeTextTMP("aaa bbb ccc ddd", 60, null, 20, null, 1, false, oneLine));
         Assert.Equal("<b>hi</b> <size=150%>hi</size> hi", string.Join(" ", new[] { "bold", "size=big", "plain" }.Select(s => TextHelper.AddTextStyle("hi", s))));
         Assert.Equal(new[] { "    a", "    b" }, TextHelper.GetMessageInLightNovelFormat("a\n b "));
     }
@@ -187,6 +188,29 @@ public class CoreTests : EngineTest
         UIQueueShow.CloseUI("t");
         EngineHost.Frame();
         Assert.True(w[2] == null && a == null && b == null);
+    }
+
+    [Fact]
+    public void UIQueueShowShowsHigherPriorityFirstAndTurnedBackOnNeitherStacksNorSkips()
+    {
+        var shown = new List<int>();
+        var w = new GameObject[4];
+        UIQueueShow.SetActive(false);
+        for (int i = 0; i < 4; i++)
+        {
+            w[i] = Dialog();
+            int k = i;
+            UIQueueShow.AddToQueue(w[i], () => shown.Add(k), i == 2 ? 5 : 1);
+        }
+        UIQueueShow.SetActive(true);
+        UIQueueShow.SetActive(true);
+        Assert.Equal(new[] { 2 }, shown);
+        for (int i = 0; i < 4; i++)
+        {
+            w[shown[^1]].GetComponent<UITextContent>().DoClose();
+            EngineHost.Frame();
+        }
+        Assert.Equal(new[] { 2, 0, 1, 3 }, shown);
     }
 
     [Fact]

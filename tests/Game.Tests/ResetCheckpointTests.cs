@@ -157,6 +157,7 @@ public class CheckpointCategoryTests : EngineTest
     {
         category.Setup(Param(seeAll: "see all 1"));
         category.Setup(Param(seeAll: "see all 2"));
+        Assert.Equal(new[] { "SavedSlot1", "SavedSlot2", "EmptySlot(Clone)", "EmptySlot(Clone)", "AddSlot(Clone)" }, Slots());
         category.UpdateData(new CheckpointCategory.UpdateParam { checkpointDatas = checkpoint.Data.Take(1).ToArray(), slotCount = 2, addSlotCost = 60 });
         Assert.Equal(new[] { "SavedSlot1", "EmptySlot(Clone)", "AddSlot(Clone)" }, Slots());
         Assert.Equal("60", TextOf("AddSlot(Clone)/Price"));

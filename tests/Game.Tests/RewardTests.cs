@@ -167,6 +167,16 @@ public class RewardPageTests : ServerTest
     }
 
     [Fact]
+    public void ATimeMissionSetUpAgainCountsOnlyItsNewTime()
+    {
+        var page = Page(default, Category("daily", M(6, 1000, 60000, time: true)));
+        page.UpdateMissionProgress(new[] { Category("daily", M(6, 5000, 60000, received: true, time: true)) });
+        EngineHost.Run(2f);
+        Assert.Null(Button(Rows()[0]));
+        Assert.Single(Rows()[0].GetComponentsInChildren<CountdownTimerUI>());
+    }
+
+    [Fact]
     public void RewardReceivedBatchShowsOneDialogAnIdInOrder()
     {
         new RewardReceivedBatch(dialogs, new ulong[] { 0, 1 }).ShowFirstQueue();

@@ -62,6 +62,9 @@ public class ShopTests : ServerTest
         screen.Shop.Set("ticketPromotionCategoryTemplate", null);
         Reopen(state => state.SetComplete1Chapter(true));
         Assert.Equal("NoAdsPromotion(Clone)", Sections()[0]);
+        IapCore.SetProducts(ShopScreen.StoreProducts.Where(p => p.ProductId != "game.noads.noads7").ToArray());
+        Reopen();
+        Assert.Equal(new[] { "฿149.00", "N/A" }, Texts("NoAdsPromotion(Clone)/Products/Product(Clone)/Price"));
     }
 
     [Fact]
@@ -153,6 +156,11 @@ public class ShopTests : ServerTest
         Assert.Contains("\"promotion_name\":\"newbie\",\"statuses\":[\"Y\",\"Y\"]", Got("update_promotion_purchased")[0]);
         Assert.Equal(new[] { true, true }, screen.GameState.GetPromotionPurchaseData("newbie").PurchaseStatuses);
         Assert.Equal(new[] { false, false }, Buttons("DiamondPromotion(Clone)/Products/Product(Clone)/Buy"));
+        Reopen(state => state.SetPromotionPurchaseData("newbie", new PromotionPurchaseData { ResetTime = DateTime.Now.AddDays(3) }));
+        IapCore.AnswerNextPurchase(IapResultType.Success);
+        ShopScreen.Press("DiamondPromotion(Clone)/Products/Product(Clone)/Buy", 1);
+        WaitFor(() => Got("update_promotion_purchased").Length == 2);
+        Assert.Contains("\"statuses\":[\"N\",\"Y\"]", Got("update_promotion_purchased")[1]);
     }
 
     [Fact]

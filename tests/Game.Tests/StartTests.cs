@@ -194,6 +194,9 @@ public class LoadingTests : StartTest
         Assert.Contains("100%", shown);
         Assert.Equal(1f, handle.PercentComplete);
         Assert.NotNull(EngineHost.Find("SceneFadeDown(Clone)"));
+        SceneLoading.LoadScene(new SceneLoading.Param(() => called++, false, false), false, new Addressables().LoadDependencies(new[] { "pack" }, true));
+        WaitFor(() => called > 1);
+        Assert.DoesNotContain("%", TextOf("Waiting/Progress"));
     }
 
     [Fact]

@@ -74,7 +74,7 @@ public class StoryPlayTests : EngineTest
 
         RunUntilLine("Earlier");
         Assert.Equal(new[] { "BG hall", "Character Left girl01 smile", "Earlier" }, lines);
-        Assert.Equal(new[] { "girl01: Before", "Earlier" }, mode.History.Take(2));
+        Assert.Equal(new[] { "girl01: Before", "Earlier" }, mode.History);
         mode.Player.Next();
         RunUntilLine("Now");
     }
