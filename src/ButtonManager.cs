@@ -77,8 +77,10 @@ public class ButtonManager : MonoBehaviour, IPointerDownHandler {
     private void ButtonAction() {
         if (this.showLoading == false) {
             var obj = Utility.CreateBlockingScreen();
-            this.callback?.Invoke();
+            // Destroy acts at the end of the frame, so the screen still covers the callback, and one
+            // that throws cannot leave it up.
             Destroy(obj);
+            this.callback?.Invoke();
         }
         else {
             UILoading.Show();
