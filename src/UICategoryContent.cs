@@ -206,9 +206,6 @@ public class UICategoryContent : MonoBehaviour
     List<UICategory> categoryList = new List<UICategory>();
     public void SetupCagetoryContent(int userId, CategoryParam[] param)
     {
-        // The result is discarded, so this line has no effect.
-        var _ = Time.time;
-
         if (categoryLazyLoad)
         {
             // Categories are built in lazy-load batches of 5; each index creates one category, so
@@ -274,16 +271,9 @@ public class UICategoryContent : MonoBehaviour
     {
         if (param.Equals(null)) { return; }
         if (param.StoryData == null) { return; }
-        var userId = param.UserId;
-        var storyParams = new UICategory.StoryParam[param.StoryData.Length];
-        var storyData = param.StoryData;
-        var categoryName = param.Name;
-        Action onSeeAll = param.OnSeeAll;
-        var overrideCategoryParent_ = overrideCategoryParent;
-        var overrideCategory_ = overrideCategory;
-
         // The argument is inverted here: showSeeAll true means hideSeeAll false.
-        CreateCategory(userId, storyParams, storyData, categoryName, onSeeAll, !showSeeAll, overrideCategoryParent_, overrideCategory_);
+        CreateCategory(param.UserId, new UICategory.StoryParam[param.StoryData.Length], param.StoryData, param.Name,
+                       param.OnSeeAll, !showSeeAll, overrideCategoryParent, overrideCategory);
     }
     public void SetupRecommendedNextStoryCagetoryContent(RecommendedNextStoryParam param,
                                                          Transform overrideCategoryParent = null,

@@ -29,14 +29,11 @@ public static class VideoAdsUtility
 			return;
 		}
 
-		string action2 = action;
-		Action onStartShowAds2 = onStartShowAds;
-		Action onSkip2 = onSkip;
 		// On failure onAdsFailed runs first, then the failure message is logged.
-		RewardAds.Show(onWatchAdsFinish, onStartShowAds2, null, onSkip2, delegate (string message)
+		RewardAds.Show(onWatchAdsFinish, onStartShowAds, null, onSkip, delegate (string message)
 		{
 			onAdsFailed?.Invoke();
 			Debug.LogWarning("[Ads] - show ads failed. msg:" + message);
-		}, action2);
+		}, action);
 	}
 }
