@@ -20,7 +20,7 @@ public class AddressableLoadFailHandle
             }
             else
             {
-                getDialogBuilder().NewFetalErrorDialog("err-connect-to-asset-server" + result.Key, result.Retry);
+                getDialogBuilder().NewFatalErrorDialog("err-connect-to-asset-server" + result.Key, result.Retry);
             }
         }
         else

@@ -13,7 +13,7 @@ public class DialogBuilder
     /// <summary>
     /// An error the game can't go on from: the dialog has no close button, and its button runs retry.
     /// </summary>
-    public void NewFetalErrorDialog(string message, Action retry)
+    public void NewFatalErrorDialog(string message, Action retry)
     {
         resourceLoader.LoadAndNewUI("FatalErrorDialog", ui => ui.GetComponent<UITextContent>().Setup("เกิดข้อผิดพลาด", message, "ลองอีกครั้ง", retry, true));
     }

@@ -145,7 +145,7 @@ public class GameInitialize : MonoBehaviour
             }
             else
             {
-                dialogBuilder.NewFetalErrorDialog("err-connect-to-asset-server" + externalCatalog, retry);
+                dialogBuilder.NewFatalErrorDialog("err-connect-to-asset-server" + externalCatalog, retry);
             }
         });
     }

@@ -83,8 +83,8 @@ public static class RewardAds
         // Volumes are read before the ad opens so that closing it can put the player's levels
         // back.
         var mixer = SoundController.Mixer;
-        mixer.GetFloat("MusicVolume", out float currentMusicVolumn);
-        mixer.GetFloat("SoundVolume", out float currentSounfVolumn);
+        mixer.GetFloat("MusicVolume", out float currentMusicVolume);
+        mixer.GetFloat("SoundVolume", out float currentSoundVolume);
 
         // Marked not ready at once so a second tap cannot start another ad; the ready event turns
         // it back on.
@@ -119,8 +119,8 @@ public static class RewardAds
             {
                 // The volumes are restored only on close; if the ad fails to open they were never
                 // muted.
-                mixer.SetFloat("MusicVolume", currentMusicVolumn);
-                mixer.SetFloat("SoundVolume", currentSounfVolumn);
+                mixer.SetFloat("MusicVolume", currentMusicVolume);
+                mixer.SetFloat("SoundVolume", currentSoundVolume);
                 onClosed?.Invoke();
             }
         });

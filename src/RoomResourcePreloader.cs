@@ -167,9 +167,9 @@ public class RoomResourcePreloader
             {
                 Load(AssetsType.Avatar, "Avatar", chatChoiceCommand.Avatar, parallelLoader);
             }
-            else if (command is RoomCommand.ConclusionImageCommand contentImageCommand)
+            else if (command is RoomCommand.ConclusionImageCommand conclusionImageCommand)
             {
-                Load(AssetsType.CG, "Image", contentImageCommand.Image, parallelLoader);
+                Load(AssetsType.CG, "Image", conclusionImageCommand.Image, parallelLoader);
             }
             else if (command is RoomCommand.ConclusionMessageCommand conclusionMessageCommand)
             {

@@ -166,13 +166,10 @@ public class SceneLoading : MonoBehaviour, ISceneStateReceiver<SceneLoadingState
         public bool FadeUp;
         public bool FadeDown;
 
-        /// <summary>
-        /// The first flag is the fade up, despite its name.
-        /// </summary>
-        public Param(System.Action callback, bool faceUp = true, bool fadeDown = true)
+        public Param(System.Action callback, bool fadeUp = true, bool fadeDown = true)
         {
             Callback = callback;
-            FadeUp = faceUp;
+            FadeUp = fadeUp;
             FadeDown = fadeDown;
         }
     }

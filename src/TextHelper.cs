@@ -154,10 +154,10 @@ public class TextHelper
   /// TextMeshPro variant with the same wrapping rules. Here the line limit only stops new breaks
   /// from being inserted once the limit is reached; nothing is truncated and no "..." is added.
   /// </summary>
-  public static string GetArrangeTextTMP(string full_text, float fix_width, TMPro.TMP_FontAsset font, int size, TMPro.TMP_Style style, float scale_factor, bool no_auto_enter, ArrangeTextOption options, bool split_screen = false)
+  public static string GetArrangeTextTMP(string full_text, float fix_width, TMPro.TMP_FontAsset font, int size, TMPro.TMP_Style style, float scale_factor, bool no_auto_enter, ArrangeTextOption options, bool split_char = false)
   {
     StringBuilder resultText = new StringBuilder();
-    var info = GetWordDataTMP(font, size, style, full_text, scale_factor, split_screen);
+    var info = GetWordDataTMP(font, size, style, full_text, scale_factor, split_char);
     var datas = info.Item1;
     float lineLen = 0;
     bool isNewLine = false;

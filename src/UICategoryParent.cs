@@ -119,7 +119,7 @@ public class UICategoryParent : MonoBehaviour
         StartCoroutine(ScrollToTarget(index, false));
     }
 
-    IEnumerator ScrollToTarget(int targetIndex, bool isScrollToIndex = true)
+    IEnumerator ScrollToTarget(int targetIndex, bool isDragged = true)
     {
         RectTransform content = _scroll.content;
         if (targetIndex < 0 || targetIndex >= content.childCount) yield break;
@@ -162,9 +162,8 @@ public class UICategoryParent : MonoBehaviour
         // Snaps exactly onto the target, since the last lerp step can stop short of t = 1.
         _scroll.horizontalNormalizedPosition = GetNormalizedPosition();
         _scrollDir = 0;
-        // isScrollToIndex is true for drag snaps and false for ScrollToIndex, the reverse of what
-        // the name suggests.
-        _onIndexChanged?.Invoke(_selectingIndex, isScrollToIndex);
+        // isDragged is true for drag snaps and false for ScrollToIndex.
+        _onIndexChanged?.Invoke(_selectingIndex, isDragged);
         _scrolling = false;
         float GetNormalizedPosition()
         {

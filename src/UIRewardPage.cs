@@ -56,9 +56,9 @@ public class UIRewardPage : MonoBehaviour
         {
             try
             {
-                var param2 = shopNotificationVideoAds.GetParam<ShopNoticeValueLeftData>();
-                adsBonusRemain = param2.remain;
-                adsBonusMax = param2.max;
+                var dataLeft = shopNotificationVideoAds.GetParam<ShopNoticeValueLeftData>();
+                adsBonusRemain = dataLeft.remain;
+                adsBonusMax = dataLeft.max;
             }
             catch (Exception e)
             {
