@@ -110,9 +110,7 @@ public class NovelPlayer
         var commands = new List<RoomCommand.ICommand>();
         foreach (var d in data)
         {
-            var command = RoomCommand.Decoder.NovelDecode(d, message => function.ExcuteFunctionInMessageFunc(message));
-            var c = command.ToList();
-            commands.AddRange(c);
+            commands.AddRange(RoomCommand.Decoder.NovelDecode(d, message => function.ExcuteFunctionInMessageFunc(message)));
         }
 
         // If PreloadResourceFunc is unset nothing is queued at all.
@@ -360,14 +358,12 @@ public class NovelPlayer
 
     void ExecuteGotoCommand(RoomCommand.GotoCommand go)
     {
-        var label = go.label;
-        Goto(label);
+        Goto(go.label);
     }
 
     void ExecuteGotoWithConditionCommand(RoomCommand.GotoWithConditionCommand go)
     {
-        var label = go.GetLabel();
-        Goto(label);
+        Goto(go.GetLabel());
     }
 
     void Goto(string label)

@@ -693,8 +693,7 @@ public class UIShop : MonoBehaviour
     private int FindVideoAdsShopDataIndex(int id)
     {
         // This returns -1 when no entry has the id, and callers then skip the update.
-        var index = observeVideoAdsShopData.ToList().FindIndex(data => data.Id == id);
-        return index;
+        return observeVideoAdsShopData.ToList().FindIndex(data => data.Id == id);
     }
 
     public void UpdateDailyLoginBannerNoti(bool showDailyLoginNoti)
